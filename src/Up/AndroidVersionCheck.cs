@@ -1,0 +1,48 @@
+using UnityEngine;
+
+namespace Talmeria.Up
+{
+    /// <summary>
+    /// Reads the installed package's version through Java interop. This works only in an Android
+    /// player with a current activity.
+    /// </summary>
+    public class AndroidVersionCheck
+    {
+        protected static string verName = null;
+
+        /// <summary>
+        /// The version name is fetched once and cached for the rest of the process.
+        /// </summary>
+        public static string GetAppVersionName()
+        {
+            if (verName == null)
+            {
+                AndroidJavaObject info = GetPackageInfo();
+                string vname = info.Get<string>("versionName");
+                verName = vname;
+            }
+
+            return verName;
+        }
+
+        /// <summary>
+        /// Not cached: every call queries the package manager again.
+        /// </summary>
+        public static int GetAppVersionCode()
+        {
+            AndroidJavaObject info = GetPackageInfo();
+            int vcode = info.Get<int>("versionCode");
+            return vcode;
+        }
+
+        public static AndroidJavaObject GetPackageInfo()
+        {
+            AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject context = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity").Call<AndroidJavaObject>("getApplicationContext");
+            AndroidJavaObject packageManager = context.Call<AndroidJavaObject>("getPackageManager");
+            // Flags 0 asks for the basic package info only.
+            AndroidJavaObject packageInfo = packageManager.Call<AndroidJavaObject>("getPackageInfo", new object[] { context.Call<string>("getPackageName"), 0 });
+            return packageInfo;
+        }
+    }
+}
