@@ -27,7 +27,7 @@ namespace Talmeria.Pizza
         protected int         curCharIndex;
 
         protected List<CharManager.CharGetInfo> myChars;
-        protected Camera      charCam;
+        protected UnityEngine.Camera charCam;
         protected PostEffect.EffectType oldEffectType;
 
         public BuyCharacterPopup()
@@ -320,7 +320,7 @@ namespace Talmeria.Pizza
             }
 
             GameObject go = new GameObject("CharCamera");
-            charCam = go.AddComponent<Camera>();
+            charCam = go.AddComponent<UnityEngine.Camera>();
             charCam.fieldOfView = 40;
             charCam.transform.eulerAngles = new Vector3(0, 180, 0);
             charCam.clearFlags = CameraClearFlags.SolidColor;

@@ -65,9 +65,9 @@ namespace Talmeria.Pizza
 		/// </summary>
 		public static GameObject CreateCar(CarDir dir, int carType)
 		{
-			// Wraps out-of-range types; e.g. with 14 prefabs, type 15 gives car 1. An empty list
-			// throws here.
-			carType %= carPrefabs.Count;
+			// Wraps out-of-range types, negative ones too; e.g. with 14 prefabs, type 15 gives car 1
+			// and type -1 car 13. An empty list throws here.
+			carType = (carType % carPrefabs.Count + carPrefabs.Count) % carPrefabs.Count;
 
 			// create
 			GameObject obj = Object.Instantiate<GameObject>(carPrefabs[carType]);

@@ -34,7 +34,7 @@ namespace Talmeria.Pizza
 			}
 			
 			// Any touch that is not idle resets the idle timer and wakes the elephant.
-			if (Singleton<Talmeria.Up.Touch>.Instance.CurrentState.state != TOUCH_STATE.IDLE) 
+			if (Singleton<Talmeria.Up.Touch>.Instance.CurrentState.state != InputState.STATE.IDLE) 
 			{
 				sleepTime = Time.time;
 				isSleeping = false;

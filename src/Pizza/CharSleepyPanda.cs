@@ -38,7 +38,7 @@ namespace Talmeria.Pizza
 				isSleeping = false;
 			}
 			
-			if (Singleton<Talmeria.Up.Touch>.Instance.CurrentState.state != TOUCH_STATE.IDLE) 
+			if (Singleton<Talmeria.Up.Touch>.Instance.CurrentState.state != InputState.STATE.IDLE) 
 			{
 				sleepTime = Time.time;
 				

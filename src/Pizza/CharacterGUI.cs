@@ -43,7 +43,7 @@ namespace Talmeria.Pizza
         protected int curCharIdx = -1;
         protected InputState.DRAG_DIRECTION lastSlideDir = InputState.DRAG_DIRECTION.UP;
         protected AudioClip ch;             // 캐릭터 넘길때 사운드
-        protected Camera charCam;
+        protected UnityEngine.Camera charCam;
         protected float slideSpeed = 0.0f;
         protected float soundTime = 0.0f;
         protected float peakDist = 0.0f;
@@ -687,7 +687,7 @@ namespace Talmeria.Pizza
             UpdateMyChars();
 
             GameObject go = new GameObject("CharCamera");
-            charCam = go.AddComponent<Camera>();
+            charCam = go.AddComponent<UnityEngine.Camera>();
             charCam.fieldOfView = CHAR_WIDE;
             SetCameraPos();
             

@@ -346,7 +346,7 @@ namespace Talmeria.Pizza
 				int idx = expCharIdx[i];
                 
 				// The character type is the list index minus 4.
-				myChars[idx].go = Up.Singleton<CharManager>.Instance.Load((CharManager.CharType)(idx - 4)); // index에 맞게 choice character idx를 고려한다.
+				myChars[idx].go = Up.Singleton<CharManager>.Instance.Load((CharManager.CharType)(idx - 4), false); // index에 맞게 choice character idx를 고려한다.
 				Up.Util.SetLayerChild(myChars[idx].go.transform, LayerMask.NameToLayer("GetCharacter"));
 				
 				CharBase chBase = myChars[idx].go.GetComponent<CharBase>();

@@ -26,7 +26,7 @@ namespace Talmeria.Pizza
 		protected bool	isFadeIn;
 		protected CharManager.CharType	curCharType;
 		protected List<CharManager.CharGetInfo> myChars;
-		protected Camera charCam;
+		protected UnityEngine.Camera charCam;
 		protected PostEffect.EffectType	oldEffectType;
 		protected bool	isShowCharName;
 		protected bool	isPlayRandomBox;
@@ -219,7 +219,7 @@ namespace Talmeria.Pizza
 		protected void CreateCamera()
 		{
 			GameObject	go = new GameObject("CharCamera");
-			charCam	= go.AddComponent<Camera>();
+			charCam	= go.AddComponent<UnityEngine.Camera>();
 			charCam.fieldOfView	= 40;
 			if(Singleton<GameMain>.Instance.IsLandscape())
 			{

@@ -125,8 +125,11 @@ namespace Talmeria.Pizza
 					Debug.Log("queryInventorySucceededEvent 2 : " + Singleton<CharManager>.Instance.CurChar);
 				}
 
-				Singleton<MainGUI>.Instance.popupCharacter.UpdateMyChars();
-				Singleton<MainGUI>.Instance.popupCharacter.CheckButtonState();
+				if(Singleton<MainGUI>.Instance.popupCharacter != null)
+				{
+					Singleton<MainGUI>.Instance.popupCharacter.UpdateMyChars();
+					Singleton<MainGUI>.Instance.popupCharacter.CheckButtonState();
+				}
 			}
 		}
 

@@ -810,7 +810,7 @@ namespace Talmeria.Pizza
             if (CurState == State.TOP &&
                 btPlay.CurState == UIButton.State.NORMAL)
             {
-                btPlay.PoppingOnce();
+                btPlay.PoppingOnce(1.05f);
 
                 if(Talmeria.Up.Camera.Instance.GrabScreen.GetLastScreenShot() != null)
                 {

@@ -712,7 +712,7 @@ namespace Talmeria.Pizza {
 					do {
 						commonList = Singleton<CharManager>.Instance.GetCommonCharacters();
 						charT = commonList[Random.Range(0, commonList.Count)];
-					} while (myChars[(int)charT].keep && Singleton<CharManager>.Instance.HasLockedCommonCharacter());
+					} while (myChars[(int)charT + 4].keep && Singleton<CharManager>.Instance.HasLockedCommonCharacter());
 				
 					randomBoxChar = Singleton<CharManager>.Instance.Load(charT, false);
 				} break;

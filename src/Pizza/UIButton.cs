@@ -275,10 +275,9 @@ namespace Talmeria.Pizza
 				break;
 			}
 
-			// Input is taken only once fading in has started or ended; a button in its first
-			// fade-in or fading out ignores taps.
+			// A button fading in or fading out ignores taps.
 			if (!keyHold && CurState != State.SLIDE_HIDE && CurState != State.SLIDE_SHOW
-				&& fadeState != Fader.FadeState.FADE_STATE_NOTHING
+				&& fadeState != Fader.FadeState.FADE_STATE_FADEIN
 				&& fadeState != Fader.FadeState.FADE_STATE_FADEOUT
 				&& CurState != State.DISABLE && IsEnabled()) {
 				if (Input.GetMouseButtonDown(0)) {

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Talmeria.Up
+{
+    public static class Log
+    {
+        public static void Error(string message)
+        {
+            Debug.LogError(message);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for Unity's Rect: position and size, Contains as Unity (min edges in, max edges out).
+namespace UnityEngine
+{
+    /// <summary>A rectangle, as in Unity.</summary>
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public void Set(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
+        }
+    }
+}
