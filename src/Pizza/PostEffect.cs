@@ -108,6 +108,7 @@ namespace Talmeria.Pizza
 			if(on){
 				//set rain
 				GameObject rainObj = Singleton<Resource>.Instance.LoadInstance<GameObject>("Effect/rain");
+				rainObj.name = "Rain"; // SetRain(false) finds it by this name
 				// Parented to the camera so the rain follows the view; the local offset puts it
 				// above and ahead of the camera.
 				rainObj.transform.parent = Singleton<Talmeria.Up.Camera>.Instance.Main.transform;

@@ -46,8 +46,8 @@ namespace Talmeria.Pizza
 			light.shadows = LightShadows.Hard;
 			light.shadowStrength = 0.7f;
 
-			// CharBase reads EventSystem.current.currentSelectedGameObject every frame; the
-			// stand-in's EventSystem is not a component and its current always exists.
+			// CharBase reads EventSystem.current.currentSelectedGameObject every frame.
+			GameStart.Obj("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 
 			GameStart.Obj("GameMain").AddComponent<GameMain>();
 

@@ -20,7 +20,6 @@ namespace UnityEngine
         /// <summary>Seconds; settable in the stand-in.</summary>
         public float length { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
     }
 
     /// <summary>One clip on an Animation: enabled while it plays.</summary>
@@ -47,13 +46,6 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         private List<AnimationState> states = new List<AnimationState>();
-        [NonSerialized]
-        private bool autoPlayDone;
-
-        /// <summary>The default clip, played when the object starts if playAutomatically.</summary>
-        public AnimationClip clip;
-        public bool playAutomatically = true;
-
         public AnimationState this[string name]
         {
             get { return states.Find(s => s.name == name); }
@@ -92,19 +84,6 @@ namespace UnityEngine
             return this[name]?.clip;
         }
 
-        public bool Play()
-        {
-            if (clip == null)
-            {
-                return false;
-            }
-            if (this[clip.name] == null)
-            {
-                AddClip(clip, clip.name);
-            }
-            return Play(clip.name);
-        }
-
         /// <summary>Stops the other clips; a clip already playing is not rewound.</summary>
         public bool Play(string animation)
         {
@@ -127,7 +106,7 @@ namespace UnityEngine
         }
 
         /// <summary>No blending here: the same as Play.</summary>
-        public void CrossFade(string animation, float fadeLength = 0.3f)
+        public void CrossFade(string animation, float fadeLength)
         {
             Play(animation);
         }
@@ -141,27 +120,9 @@ namespace UnityEngine
             }
         }
 
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null)
-            {
-                s.enabled = false;
-                s.time = 0f;
-            }
-        }
-
         // Called by the frame loop after the coroutines, as Unity animates before LateUpdate.
         internal void Advance(float dt)
         {
-            if (!autoPlayDone)
-            {
-                autoPlayDone = true;
-                if (playAutomatically && clip != null && !isPlaying)
-                {
-                    Play();
-                }
-            }
             foreach (AnimationState s in states.ToArray())
             {
                 if (!s.enabled)

@@ -39,11 +39,6 @@ namespace UnityEngine
     /// <summary>Base of scripts: messages are found by name, as in Unity.</summary>
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(IEnumerator routine)
-        {
-            return StartCoroutine(routine, null);
-        }
-
         /// <summary>Starts the IEnumerator method of that name.</summary>
         public Coroutine StartCoroutine(string methodName)
         {
@@ -53,17 +48,17 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new object[1] : null), methodName);
+            return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new object[1] : null));
         }
 
-        private Coroutine StartCoroutine(IEnumerator routine, string methodName)
+        public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!gameObject.inScene || !gameObject.activeInHierarchy || destroyed)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = this, root = routine, methodName = methodName };
+            var co = new Coroutine { owner = this };
             co.stack.Push(routine);
             StandIn.coroutines.Add(co);
             co.Step();
@@ -73,28 +68,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             routine?.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in StandIn.coroutines.ToArray())
-            {
-                if (co.owner == this && co.root == routine)
-                {
-                    co.Stop();
-                }
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in StandIn.coroutines.ToArray())
-            {
-                if (co.owner == this && co.methodName == methodName)
-                {
-                    co.Stop();
-                }
-            }
         }
 
         public void StopAllCoroutines()
@@ -122,11 +95,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             StandIn.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return StandIn.invokes.Exists(i => ReferenceEquals(i.owner, this));
         }
 
         public bool IsInvoking(string methodName)
@@ -172,8 +140,6 @@ namespace UnityEngine
         internal enum Wait { Frame, Seconds, Fixed, EndOfFrame, Other }
 
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal readonly List<Coroutine> waiters = new List<Coroutine>();
         internal bool done;

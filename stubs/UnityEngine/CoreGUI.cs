@@ -1,17 +1,12 @@
 // Stand-in for Unity's immediate-mode GUI: Label and DrawTexture calls made in OnGUI are recorded (StandIn.LastGUI).
 namespace UnityEngine
 {
-    /// <summary>Draws nothing; each visible call during OnGUI adds a StandIn.Drawn record.</summary>
+    /// <summary>Draws nothing; each call during OnGUI adds a StandIn.Drawn record.</summary>
     public static class GUI
     {
         public static Color color { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
         public static int depth { get; set; }
-
-        public static void Label(Rect position, string text)
-        {
-            Record("label", position, text, null);
-        }
 
         public static void Label(Rect position, string text, GUIStyle style)
         {
@@ -28,15 +23,9 @@ namespace UnityEngine
             Record("texture", position, null, image);
         }
 
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
-        {
-            Record("texture", position, null, image);
-        }
-
-        // Fully transparent calls show nothing and are left out.
         private static void Record(string kind, Rect rect, string text, Texture image)
         {
-            if (StandIn.drawing != null && color.a > 0.001f)
+            if (StandIn.drawing != null)
             {
                 StandIn.drawing.Add(new StandIn.Drawn { Kind = kind, rect = rect, text = text, texture = image == null ? null : image.name });
             }
@@ -58,19 +47,6 @@ namespace UnityEngine
         public int fontSize;
         public bool wordWrap;
         public GUIStyleState normal = new GUIStyleState();
-
-        public GUIStyle()
-        {
-        }
-
-        public GUIStyle(GUIStyle other)
-        {
-            alignment = other.alignment;
-            font = other.font;
-            fontSize = other.fontSize;
-            wordWrap = other.wordWrap;
-            normal = new GUIStyleState { textColor = other.normal.textColor };
-        }
     }
 
     public class GUIStyleState

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameDelta; } }
         public static float time { get { return inFixed ? fixedTime : frameTime; } }
         public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -23,7 +22,6 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = dt;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
             frameDelta = dt * timeScale;
             frameTime += frameDelta;
@@ -32,7 +30,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             frameDelta = frameTime = fixedTime = 0f;
-            unscaledDeltaTime = unscaledTime = realtimeSinceStartup = 0f;
+            unscaledDeltaTime = realtimeSinceStartup = 0f;
             inFixed = false;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;

@@ -8,7 +8,7 @@ namespace UnityEngine
     public class AndroidJavaObject
     {
         /// <summary>The installed package's versionName, as the device reports it.</summary>
-        public static string PackageVersionName = "1.0.0";
+        public static string PackageVersionName = "1.0";
 
         /// <summary>The installed package's versionCode, as the device reports it.</summary>
         public static int PackageVersionCode = 1;

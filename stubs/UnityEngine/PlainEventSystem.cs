@@ -1,10 +1,16 @@
 // Stand-in for Unity's UI event system: there is no UI focus, so nothing is ever selected.
 namespace UnityEngine.EventSystems
 {
-    public class EventSystem
+    public class EventSystem : Behaviour
     {
-        public static EventSystem current { get; set; } = new EventSystem();
+        /// <summary>The scene's event system: the one added last.</summary>
+        public static EventSystem current { get; set; }
 
         public GameObject currentSelectedGameObject { get; set; }
+
+        public EventSystem()
+        {
+            current = this;
+        }
     }
 }

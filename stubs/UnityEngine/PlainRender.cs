@@ -176,6 +176,7 @@ namespace UnityEngine
     }
 
     /// <summary>3D text that keeps its settings.</summary>
+    [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         public string text = "";
