@@ -5,6 +5,7 @@ namespace UnityEngine
     {
         None = 0,
         Escape = 27,
+        F = 102,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
