@@ -525,6 +525,7 @@ namespace Talmeria.Pizza
 				Singleton<FileOption>.Instance.likeUsStep = 2;
 				Singleton<GameMain>.Instance.SaveToFile_Option();
 				btFacebook.SetShow(false);
+				isShowLikeUs = false;
 			}
 		}
 

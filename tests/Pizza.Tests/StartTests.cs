@@ -30,6 +30,7 @@ namespace Pizza.Tests
         {
             string folder = Play.Start();
             Play.Wait(5f);
+            Singleton<FileCharacter>.Instance.Load();
             Singleton<FileCharacter>.Instance.bestScore = 10;
             Singleton<FileCharacter>.Instance.Save();
             Play.Start(folder);
