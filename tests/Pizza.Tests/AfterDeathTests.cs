@@ -14,11 +14,11 @@ namespace Pizza.Tests
         [Fact]
         public void FirstDeathShowsTheScreenshotThenTheFirstGiftWhichGivesACommonCharacter()
         {
-            string folder = StartMenu();
+            string folder = Play.ToMenu();
             PlayUntilDeath();
 
-            Assert.True(WaitFor(() => Play.Shows("ScreenShot"), 5f));
-            Assert.True(WaitFor(() => Play.Shows("First Gift"), 5f));
+            Assert.True(Play.WaitFor(() => Play.Shows("ScreenShot"), 5f));
+            Assert.True(Play.WaitFor(() => Play.Shows("First Gift"), 5f));
             Assert.False(Play.Shows("back_01"));
 
             Play.Wait(1.5f);
@@ -40,7 +40,7 @@ namespace Pizza.Tests
         [Fact]
         public void AGiftBoxPickedInTheRunIsGrantedAtDeathWithItsPopupBeforeTheFirstGift()
         {
-            StartMenu();
+            Play.ToMenu();
             Play.Tap(Play.Find("play_01"));
             Play.Wait(3f);
             // Plain physics sends no collisions: the message a gift box's collider would send.
@@ -54,7 +54,7 @@ namespace Pizza.Tests
                 Play.Wait(0.3f);
             }
 
-            Assert.True(WaitFor(() => MainGUI.Instance.popupGetCharacter != null && MainGUI.Instance.popupGetCharacter.IsShow(), 5f));
+            Assert.True(Play.WaitFor(() => MainGUI.Instance.popupGetCharacter != null && MainGUI.Instance.popupGetCharacter.IsShow(), 5f));
             var got = CharManager.Instance.GetInGameChars().Where(c => FileCharacter.Instance.Exists(c.ToString())).ToList();
             Assert.Single(got);
             Assert.True(CharManager.Instance.DoesHave(got[0]));
@@ -62,19 +62,19 @@ namespace Pizza.Tests
             Assert.True(Play.Shows(CharManager.Instance.GetCharInfo()[CharManager.Instance.GetCharIndex(got[0])].charName));
             Assert.False(Play.Shows("First Gift"));
 
-            Assert.True(WaitFor(() => Play.Shows("First Gift"), 5f));
+            Assert.True(Play.WaitFor(() => Play.Shows("First Gift"), 5f));
             Assert.False(MainGUI.Instance.popupGetCharacter.IsShow());
         }
 
         [Fact]
         public void RewardPanelGivesTheFreeGiftOpensTheStoreOnceAndEarnsGold()
         {
-            string folder = StartMenu();
+            string folder = Play.ToMenu();
             FileOption.Instance.beginnerProgress = 3;
             FileOption.Instance.lastFreeGiftTime = 0;
             RewardGUI.isFreeGiftTaken = true;
             PlayUntilDeath();
-            Assert.True(WaitFor(() => Play.Shows("freegift_01"), 8f));
+            Assert.True(Play.WaitFor(() => Play.Shows("freegift_01"), 8f));
             Assert.True(Play.Shows("rateus_01"));
 
             int gold = GameMain.Instance.Gold;
@@ -101,7 +101,7 @@ namespace Pizza.Tests
         [Fact]
         public void RandomBoxDrawsACommonCharacterForHundredGoldAndPlaysWithIt()
         {
-            StartMenu();
+            Play.ToMenu();
             GameMain.Instance.Gold = 100;
             MainGUI.Instance.ShowRandomBoxPopup();
             Play.Wait(1.5f);
@@ -122,10 +122,10 @@ namespace Pizza.Tests
         [Fact]
         public void TrialGivesFivePlaysWithTheLastChanceThenTheOldCharacterReturns()
         {
-            StartMenu();
+            Play.ToMenu();
             FileOption.Instance.beginnerProgress = 2;
             PlayUntilDeath();
-            Assert.True(WaitFor(() => Play.Shows("term_ch_01"), 8f));
+            Assert.True(Play.WaitFor(() => Play.Shows("term_ch_01"), 8f));
             Play.Wait(0.5f);
             Assert.Equal(3, StandIn.LastGUI.Count(d => d.texture == "term_ch_01"));
 
@@ -151,10 +151,10 @@ namespace Pizza.Tests
         [Fact]
         public void CutScenesSlideInOncePerFiveSecondsAndCharactersTalkFromTheTable()
         {
-            StartMenu();
+            Play.ToMenu();
             Play.Tap(Play.Find("play_01"));
-            Assert.True(WaitFor(() => Play.Shows("cutscene-run-EN"), 10f));
-            Assert.True(WaitFor(() => !Play.Shows("cutscene-run-EN"), 3f));
+            Assert.True(Play.WaitFor(() => Play.Shows("cutscene-run-EN"), 10f));
+            Assert.True(Play.WaitFor(() => !Play.Shows("cutscene-run-EN"), 3f));
 
             GameMain.Instance.ShowCutSceneRunAway();
             Play.Wait(0.5f);
@@ -167,14 +167,14 @@ namespace Pizza.Tests
 
             var player = GameMain.Instance.CurrentCharacter;
             var lines = TableTalk.Instance.GetData(player.GetComponent<CharBase>().MyInfo.charType.ToString()).BASIC;
-            Assert.True(WaitFor(() => Talk(player) != "", 20f));
+            Assert.True(Play.WaitFor(() => Talk(player) != "", 20f));
             Assert.Contains(Talk(player), lines);
         }
 
         [Fact]
         public void FreeGiftIsReadyThreeHoursAfterTheLastOneAndTheCountdownShowsMeanwhile()
         {
-            StartMenu();
+            Play.ToMenu();
             var reward = new RewardGUI();
             UIRoot.Instance.AddChild(reward, -99);
             long hours3 = TimeSpan.FromHours(3).Ticks;
@@ -194,7 +194,7 @@ namespace Pizza.Tests
         [Fact]
         public void LikeUsOnTheThirdPanelOpensThePageAndLeavesTheSlot()
         {
-            string folder = StartMenu();
+            string folder = Play.ToMenu();
             var reward = new RewardGUI();
             UIRoot.Instance.AddChild(reward, -99);
             FileOption.Instance.lastFreeGiftTime = DateTime.Now.Ticks;
@@ -213,7 +213,7 @@ namespace Pizza.Tests
         [Fact]
         public void FirstGiftPicksTheLastLockedCommonAndStillEndsWhenEveryCommonIsOwned()
         {
-            StartMenu();
+            Play.ToMenu();
             var commons = CharManager.Instance.GetCommonCharacters();
             CharManager.CharType last = commons[commons.Count - 1];
             foreach (var c in commons.Where(c => c != last)) Own(c);
@@ -227,7 +227,7 @@ namespace Pizza.Tests
         [Fact]
         public void ADuplicateDrawOffersTwoVideoRedrawsAtMostAndBackCloses()
         {
-            StartMenu();
+            Play.ToMenu();
             foreach (var c in CharManager.Instance.GetCommonCharacters()) Own(c);
             GameMain.Instance.Gold = 100;
             MainGUI.Instance.ShowRandomBoxPopup();
@@ -250,44 +250,23 @@ namespace Pizza.Tests
             Assert.True(Play.Shows("play_01"));
         }
 
-        // The main menu after a first start (intro, Tutorial skipped with Escape).
-        private static string StartMenu()
-        {
-            RewardGUI.isFreeGiftTaken = false;
-            string folder = Play.Start();
-            Play.Wait(5f);
-            Play.Key(KeyCode.Escape);
-            Play.Wait(4f);
-            Assert.Equal("GameMainCurved", Application.loadedLevelName);
-            return folder;
-        }
-
         // Taps Play and hops forward until the runner dies (a river row).
         private static void PlayUntilDeath()
         {
             Play.Tap(Play.Find("play_01"));
             Play.Wait(3f);
-            for (int i = 0; i < 60 && !GameMain.Instance.CurrentCharBase.IsDeath(); i++)
-            {
-                Play.Tap(new Vector2(270, 400));
-                Play.Wait(0.3f);
-            }
-            Assert.True(GameMain.Instance.CurrentCharBase.IsDeath());
+            Play.UntilDeath();
         }
 
         // Dies on a trial character and closes the buy popup (which must say "last chance" on the
         // last play) and the reward panel's wait.
         private static void DieAndCloseThePopups(bool lastChance)
         {
-            for (int i = 0; i < 60 && !GameMain.Instance.CurrentCharBase.IsDeath(); i++)
-            {
-                Play.Tap(new Vector2(270, 400));
-                Play.Wait(0.3f);
-            }
-            Assert.True(WaitFor(() => MainGUI.Instance.popupBuyCharacter != null && MainGUI.Instance.popupBuyCharacter.IsShow(), 6f));
+            Play.UntilDeath();
+            Assert.True(Play.WaitFor(() => MainGUI.Instance.popupBuyCharacter != null && MainGUI.Instance.popupBuyCharacter.IsShow(), 6f));
             Play.Wait(0.5f);
             Assert.Equal(lastChance, Play.Shows("Last chance to try"));
-            Assert.True(WaitFor(() => Play.Shows("play_01") && !MainGUI.Instance.popupBuyCharacter.IsShow(), 6f));
+            Assert.True(Play.WaitFor(() => Play.Shows("play_01") && !MainGUI.Instance.popupBuyCharacter.IsShow(), 6f));
             Play.Wait(1f);
         }
 
@@ -314,16 +293,6 @@ namespace Pizza.Tests
         {
             var t = player.transform.Find("Talk");
             return t == null ? "" : t.GetComponent<TextMesh>().text;
-        }
-
-        private static bool WaitFor(Func<bool> done, float seconds)
-        {
-            for (float t = 0; t < seconds; t += 0.1f)
-            {
-                if (done()) return true;
-                Play.Wait(0.1f);
-            }
-            return done();
         }
     }
 }

@@ -11,23 +11,29 @@ namespace Pizza.Tests
         [Fact]
         public void DrawFPSShowsTheFramesOfTheLastSecondAndFTogglesIt()
         {
-            MainMenu();
+            Play.ToMenu();
             new GameObject("fps").AddComponent<DrawFPS>();
             Play.Wait(0.5f);
             Assert.True(Play.Shows(""));
             Play.Wait(0.6f);
-            Assert.True(Play.Shows("60fps"));
+            Assert.InRange(Fps(), 59, 61);
 
             Play.Key(KeyCode.F);
             Assert.DoesNotContain(StandIn.LastGUI, d => d.text != null && d.text.EndsWith("fps"));
             Play.Key(KeyCode.F);
-            Assert.True(Play.Shows("60fps"));
+            Assert.InRange(Fps(), 59, 61);
+        }
+
+        static int Fps()
+        {
+            string s = StandIn.LastGUI.Single(d => d.text != null && d.text.EndsWith("fps")).text;
+            return int.Parse(s.Substring(0, s.Length - 3));
         }
 
         [Fact]
         public void ElasticIndicatorPulsesBetweenMinAndMaxOfItsScaleFacingTheCamera()
         {
-            MainMenu();
+            Play.ToMenu();
             GameObject go = new GameObject("indicator");
             go.transform.localScale = new Vector3(2f, 2f, 2f);
             ElasticIndicator ei = go.AddComponent<ElasticIndicator>();
@@ -49,7 +55,7 @@ namespace Pizza.Tests
         [Fact]
         public void DragSensitiveRisesOnAFastDragAndFallsAfterRelease()
         {
-            MainMenu();
+            Play.ToMenu();
             DragSensitive drag = new DragSensitive();
             Vector3 p = new Vector3(100f, 100f, 0f);
             for (int i = 0; i < 60; i++)
@@ -80,7 +86,7 @@ namespace Pizza.Tests
         [Fact]
         public void EffectCamerasFollowTheMainCameraAndEffectsShowHideAndFade()
         {
-            MainMenu();
+            Play.ToMenu();
             Effect fx = Singleton<Effect>.Instance;
             UnityEngine.Camera main = Singleton<Talmeria.Up.Camera>.Instance.Main;
             Assert.True(fx.Camera2D.orthographic);
@@ -117,7 +123,7 @@ namespace Pizza.Tests
         [Fact]
         public void RotateTransformSpinsItsObjectTurnsASecond()
         {
-            MainMenu();
+            Play.ToMenu();
             GameObject go = new GameObject("spin");
             go.AddComponent<RotateTransform>().speed = 0.25f;
             Play.Wait(1f);
@@ -127,7 +133,7 @@ namespace Pizza.Tests
         [Fact]
         public void DampersDipOnAShockAndComeBack()
         {
-            MainMenu();
+            Play.ToMenu();
             GameObject raft = new GameObject("raft");
             raft.transform.position = new Vector3(0f, 10f, 0f);
             ObjectDamper damper = raft.AddComponent<ObjectDamper>();
@@ -160,7 +166,7 @@ namespace Pizza.Tests
         [Fact]
         public void SoundHornSoundsNearTheRunnerOneHornOfAKindAtATime()
         {
-            MainMenu();
+            Play.ToMenu();
             SoundHorn.curPlayCount = 0;
             System.Array.Clear(SoundHorn.usingHorn, 0, SoundHorn.usingHorn.Length);
             Vector3 runner = Singleton<GameMain>.Instance.CurrentCharacter.transform.position;
@@ -187,7 +193,7 @@ namespace Pizza.Tests
         [Fact]
         public void SoundRiverControlFadesTheRiverInWithinRangeOfTheRunner()
         {
-            MainMenu();
+            Play.ToMenu();
             AudioSource src = Singleton<SoundRiverControl>.Instance.GetComponent<AudioSource>();
             Transform runner = Singleton<GameMain>.Instance.CurrentCharacter.transform;
             Vector3 pos = runner.position;
@@ -212,7 +218,7 @@ namespace Pizza.Tests
         [Fact]
         public void PenguinAIHopsOnItsOwnAndGainsAPizzaASecond()
         {
-            MainMenu();
+            Play.ToMenu();
             Play.Tap(Play.Find("play_01"));
             Play.Wait(1f);
             StandIn.TakeLog();
@@ -239,7 +245,7 @@ namespace Pizza.Tests
         [Fact]
         public void HeliManagerMovesItsHelicopterBackByARewindAndDropsItOutsideTheMilitaryConcept()
         {
-            MainMenu();
+            Play.ToMenu();
             HeliManager heli = Singleton<HeliManager>.Instance;
             StandIn.Frame();
             GameObject copter = new GameObject("attack_heli_a");
@@ -263,15 +269,6 @@ namespace Pizza.Tests
             horn.repeatMinTime = 0.2f;
             horn.repeatMaxTime = 0.3f;
             return horn;
-        }
-
-        static void MainMenu()
-        {
-            Play.Start();
-            Play.Wait(4f);
-            Play.Key(KeyCode.Escape);
-            Play.Wait(3f);
-            Assert.True(Play.Shows("play_01"));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Pizza.Tests
         [Fact]
         public void FirstStartWritesBothSavesAndTheNextStartReadsThemBack()
         {
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
 
             var free = TableCharacter.Instance.m_DicData.Values.Where(d => d.GET_ROUTE == "FREE").Select(d => d.KEY).ToList();
             Assert.NotEmpty(free);
@@ -33,7 +33,7 @@ namespace Pizza.Tests
 
             Singleton<GameMain>.Instance.Gold = 157;
             Singleton<GameMain>.Instance.SaveToFile();
-            ToMenu(folder);
+            Play.ToMenu(folder);
             Assert.Equal(157, Singleton<GameMain>.Instance.Gold);
             Assert.True(Play.Shows("157"));
         }
@@ -42,13 +42,13 @@ namespace Pizza.Tests
         public void ASaveFromAnotherDeviceOrWithABadHashStartsAfresh()
         {
             string device = SystemInfo.deviceUniqueIdentifier;
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
             Singleton<GameMain>.Instance.Gold = 157;
             Singleton<GameMain>.Instance.SaveToFile();
             try
             {
                 SystemInfo.deviceUniqueIdentifier = "another-device";
-                ToMenu(folder);
+                Play.ToMenu(folder);
                 Assert.Equal(100, Singleton<GameMain>.Instance.Gold);
                 Assert.Equal("another-device", ReadCharacterSave().deviceID);
                 Assert.Equal("another-device", (string)ReadOptionSave(folder)["deviceID"]);
@@ -58,14 +58,14 @@ namespace Pizza.Tests
                 SystemInfo.deviceUniqueIdentifier = device;
             }
 
-            ToMenu(folder);
+            Play.ToMenu(folder);
             Singleton<GameMain>.Instance.Gold = 157;
             Singleton<GameMain>.Instance.SaveToFile();
             string path = Path.Combine(folder, "files", "Character.sav");
             string text = File.ReadAllText(path);
             File.WriteAllText(path, (text[0] == '0' ? "1" : "0") + text.Substring(1));
             Assert.Equal("none", UtilFile.ReadStringFromSaveFile("Character.sav", "none"));
-            ToMenu(folder);
+            Play.ToMenu(folder);
             Assert.Equal(100, Singleton<GameMain>.Instance.Gold);
             Assert.Equal(100, ReadCharacterSave().gold);
         }
@@ -73,7 +73,7 @@ namespace Pizza.Tests
         [Fact]
         public void ChoosingALanguageInOptionsChangesTextsAndNamesAndIsSaved()
         {
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
             Assert.Equal("LANGUAGE", StringTable.Get(StringKey.OPTION_LANGUAGE));
             Play.Tap(Play.Find("option_01"));
             Play.Wait(1f);
@@ -92,7 +92,7 @@ namespace Pizza.Tests
             }
             Assert.All(CharManager.Instance.GetCharInfo(), c => Assert.NotEqual(string.Empty, c.charName));
 
-            ToMenu(folder);
+            Play.ToMenu(folder);
             Assert.Equal(FontManager.Language.GERMAN, FontManager.Instance.CurrentLanguage);
             Assert.Equal(german, StringTable.Get(StringKey.OPTION_LANGUAGE));
         }
@@ -190,20 +190,6 @@ namespace Pizza.Tests
             gold = (CInt)boxed;
             Assert.Equal(-1, gold.Value);
             Assert.Contains("== Memory Hacking ==", StandIn.TakeLog().Last());
-        }
-
-        /// <summary>Starts the game (skipping the tutorial) and waits on the main menu.</summary>
-        private static string ToMenu(string folder = null)
-        {
-            folder = Play.Start(folder);
-            Play.Wait(5f);
-            if (Application.loadedLevelName == "Tutorial")
-            {
-                Play.Key(KeyCode.Escape);
-                Play.Wait(5f);
-            }
-            Assert.Equal("GameMainCurved", Application.loadedLevelName);
-            return folder;
         }
 
         private static FileCharacter.Data ReadCharacterSave()

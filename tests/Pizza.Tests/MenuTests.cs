@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Talmeria.Pizza;
 using Talmeria.Up;
 using UnityEngine;
@@ -10,28 +9,6 @@ namespace Pizza.Tests
 {
     public class MenuTests
     {
-        // Starts the game (a first start goes intro -> Tutorial; Escape skips to the main menu) with the
-        // service stand-ins' static state cleared, and drops the start-up log.
-        private static string ToMenu(string folder = null)
-        {
-            foreach (string e in new[] { "queryInventorySucceededEvent", "queryInventoryFailedEvent", "purchaseSucceededEvent", "purchaseFailedEvent" })
-            {
-                typeof(GoogleIABManager).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            }
-            GPGSHelper.Scores.Clear();
-            GPGSHelper.AchievementProgress.Clear();
-            Social.localUser.authenticated = false;
-
-            folder = Play.Start(folder);
-            Play.Wait(4f);
-            Play.Key(KeyCode.Escape);
-            Play.Wait(4f);
-            Assert.Equal("GameMainCurved", Application.loadedLevelName);
-            Assert.True(Play.Shows("play_01"));
-            StandIn.TakeLog();
-            return folder;
-        }
-
         private static string OptionSav(string folder) => File.ReadAllText(Path.Combine(folder, "files", "Option.sav"));
 
         private static int Count(System.Collections.Generic.List<string> log, string text) => log.Count(l => l.Contains(text));
@@ -39,7 +16,7 @@ namespace Pizza.Tests
         [Fact]
         public void CharacterScreenBrowsesByDragFailsToBuyAndPlaysWithAnOwnedOne()
         {
-            ToMenu();
+            Play.ToMenu();
             Play.Tap(Play.Find("recruit_01"));
             Play.Wait(2f);
             Assert.True(Play.Shows("Streetman"));
@@ -83,7 +60,7 @@ namespace Pizza.Tests
         [Fact]
         public void RandomBoxButtonOpensTheBoxOnlyWithAHundredGold()
         {
-            ToMenu();
+            Play.ToMenu();
             GameMain.Instance.Gold = 99;
             Play.Tap(Play.Find("recruit_01"));
             Play.Wait(2f);
@@ -106,7 +83,7 @@ namespace Pizza.Tests
         [Fact]
         public void OptionsAreSavedToOptionSavAndReadBackAtTheNextStart()
         {
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
             Play.Tap(Play.Find("option_01"));
             Play.Wait(2f);
             Play.Tap(Play.Find("mute_off_01"));
@@ -129,7 +106,7 @@ namespace Pizza.Tests
             Assert.False(Play.Shows("Are you sure you want to quit?"));
 
             QualitySettings.vSyncCount = 1;
-            ToMenu(folder);
+            Play.ToMenu(folder);
             Assert.Equal(FontManager.Language.KOREAN, FontManager.Instance.CurrentLanguage);
             Assert.True(Sound.Instance.Mute);
             Assert.True(GameMain.Instance.IsShadowOff);
@@ -147,7 +124,7 @@ namespace Pizza.Tests
         [Fact]
         public void EveryLanguageButtonSwitchesTextsFontsAndCutScenes()
         {
-            ToMenu();
+            Play.ToMenu();
             Play.Tap(Play.Find("option_01"));
             Play.Wait(2f);
             string[] buttons = { "eng_01", "ger_01", "indonesia_01", "jpn_01", "Kor_01", "rus_01", "spn_01", "por_01", "fr_01", "tr_01", "zh_01" };
@@ -172,21 +149,9 @@ namespace Pizza.Tests
         }
 
         [Fact]
-        public void HowToPlayShowsTheTutorialAndBackCloses()
-        {
-            ToMenu();
-            Play.Tap(Play.Find("option_01"));
-            Play.Wait(2f);
-            Play.Tap(Play.Find("howplay_01"));
-            Play.Wait(2f);
-            Assert.True(Play.Shows("HOW TO PLAY"));
-            Assert.False(Play.Shows("howplay_01"));
-        }
-
-        [Fact]
         public void LeaderboardSignsInReportsTheBestScoreAndShowsTheBoard()
         {
-            ToMenu();
+            Play.ToMenu();
             Assert.True(Social.localUser.authenticated);
             Social.localUser.authenticated = false;
             GameMain.Instance.TopScore = 42;
@@ -199,14 +164,14 @@ namespace Pizza.Tests
         [Fact]
         public void AchievementsButtonReportsReachedTiersOnceThenShowsTheBoard()
         {
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
             Achievement.Instance.pizzaDeliveryOnce = 60;
             Play.Tap(Play.Find("achievements_01"));
             var log = StandIn.TakeLog().Where(l => l.StartsWith("GPGSHelper")).ToList();
             Assert.Equal(new[] { "GPGSHelper.ReportProgress: YOUR_ACHIEVEMENT_ID_DELIVER_50 100", "GPGSHelper.ReportProgress: YOUR_ACHIEVEMENT_ID_DELIVER_25 100", "GPGSHelper.ShowAchievementsUI" }, log);
             Assert.Contains("\"successDelivery_50\":true", OptionSav(folder));
 
-            ToMenu(folder);
+            Play.ToMenu(folder);
             Play.Tap(Play.Find("achievements_01"));
             log = StandIn.TakeLog().Where(l => l.StartsWith("GPGSHelper")).ToList();
             Assert.Equal(new[] { "GPGSHelper.ShowAchievementsUI" }, log);
@@ -215,7 +180,7 @@ namespace Pizza.Tests
         [Fact]
         public void UnlockTiersAreReportedAtOneFiveAndTwentyEachOnce()
         {
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
             for (int i = 1; i <= 20; i++)
             {
                 Achievement.Instance.SetAchievement(Achievement.ACHIEVEMENT.UNLOCK_CHARACTER);
@@ -232,7 +197,7 @@ namespace Pizza.Tests
         [Fact]
         public void DeliveryTiersAreReportedFromTheHighestAndNeverTwice()
         {
-            ToMenu();
+            Play.ToMenu();
             Achievement.Instance.SetAchievement(Achievement.ACHIEVEMENT.PIZZA_DELIVERY, 60);
             Achievement.Instance.SetAchievement(Achievement.ACHIEVEMENT.PIZZA_DELIVERY, 300);
             Achievement.Instance.SetAchievement(Achievement.ACHIEVEMENT.PIZZA_DELIVERY, 10);
@@ -244,7 +209,7 @@ namespace Pizza.Tests
         [Fact]
         public void ScorePunchAndGangAchievementsAreReportedOnceAndRememberedAcrossStarts()
         {
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
             GooglePlayManager.Instance.QueueAchi(GPGSIds.achievement_punch_pig);
             GooglePlayManager.Instance.QueueAchi(GPGSIds.achievement_punch_pig);
             GooglePlayManager.Instance.QueueAchi(GPGSIds.achievement_gangnam_pig);
@@ -256,7 +221,7 @@ namespace Pizza.Tests
             Assert.Equal(1, Count(log, "ReportProgress: achievement_fatty_piggy"));
             Assert.Contains("achievement_gangnam_pig", OptionSav(folder));
 
-            ToMenu(folder);
+            Play.ToMenu(folder);
             GooglePlayManager.Instance.QueueAchi(GPGSIds.achievement_punch_pig);
             Play.Wait(1f);
             Assert.Equal(0, Count(StandIn.TakeLog(), "ReportProgress"));
@@ -265,17 +230,12 @@ namespace Pizza.Tests
         [Fact]
         public void ShareWritesTheFramedShotAndHandsItToTheShareSheetWithTheBestScore()
         {
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
             Assert.True(Play.Shows("share_02"));
             FileOption.Instance.beginnerProgress = 1;
             Play.Tap(Play.Find("play_01"));
             Play.Wait(3f);
-            for (int i = 0; i < 80 && !GameMain.Instance.CurrentCharBase.IsDeath(); i++)
-            {
-                Play.Tap(new Vector2(270, 500));
-                Play.Wait(0.3f);
-            }
-            Assert.True(GameMain.Instance.CurrentCharBase.IsDeath());
+            Play.UntilDeath();
             for (int i = 0; i < 30 && !Play.Shows("share_01"); i++)
             {
                 Play.Wait(0.5f);
@@ -295,7 +255,7 @@ namespace Pizza.Tests
         [Fact]
         public void MoreGamesShowsTheAdServicesApps()
         {
-            ToMenu();
+            Play.ToMenu();
             Play.Tap(Play.Find("moregame_01"));
             Assert.Contains("ChartBoostManager.ShowMoreApps", StandIn.TakeLog());
         }
@@ -303,7 +263,7 @@ namespace Pizza.Tests
         [Fact]
         public void EscapeOnTheMenuOpensQuitWhichStopsTimeAndNoOrEscapeGoesBackAndYesQuits()
         {
-            ToMenu();
+            Play.ToMenu();
             Play.Key(KeyCode.Escape);
             Assert.True(Play.Shows("Are you sure you want to quit?"));
             Assert.Equal(0f, Time.timeScale);
@@ -331,7 +291,7 @@ namespace Pizza.Tests
         [Fact]
         public void PurchasesFailRestoreNothingAndOnlyARecordedPurchaseUnlocksAndIsSaved()
         {
-            string folder = ToMenu();
+            string folder = Play.ToMenu();
             Assert.DoesNotContain(CharManager.Instance.GetCharInfo(), c => c.keep && c.route != CharManager.CharGetInfo.GetRoute.FREE);
             int owned = CharManager.Instance.GetCharInfo().Count(c => c.keep);
             Play.Tap(Play.Find("option_01"));
@@ -350,7 +310,7 @@ namespace Pizza.Tests
             Assert.Equal(400, GameMain.Instance.Gold);
             Assert.True(FileCharacter.Instance.ExistsNew("CUTERACCOON"));
 
-            ToMenu(folder);
+            Play.ToMenu(folder);
             Assert.True(CharManager.Instance.CheckKeep(CharManager.CharType.CUTERACCOON));
             Assert.True(CharManager.Instance.GetCharInfo()[0].keep);
             Assert.Equal(400, GameMain.Instance.Gold);
@@ -360,7 +320,7 @@ namespace Pizza.Tests
         [Fact]
         public void OnPurchasedGivesGoldOnlyForANewPackageAndMatchesLowerCaseIdsOnly()
         {
-            ToMenu();
+            Play.ToMenu();
             CharManager.Instance.OnPurchased("waitress");
             Assert.True(CharManager.Instance.CheckKeep(CharManager.CharType.WAITRESS));
             Assert.Equal(100, GameMain.Instance.Gold);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Talmeria.Pizza;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,54 @@ namespace Pizza.Tests
             GameStart.Register();
             StandIn.LoadScene(GameStart.FirstScene);
             return StandIn.DataFolder;
+        }
+
+        /// <summary>
+        /// A start skipped to the main menu (intro, Escape in the Tutorial, or straight on with a save
+        /// past it), with the state the stand-ins and the game keep in statics cleared, and the log dropped.
+        /// </summary>
+        public static string ToMenu(string folder = null)
+        {
+            foreach (string e in new[] { "queryInventorySucceededEvent", "queryInventoryFailedEvent", "purchaseSucceededEvent", "purchaseFailedEvent" })
+            {
+                typeof(GoogleIABManager).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            }
+            GPGSHelper.Scores.Clear();
+            GPGSHelper.AchievementProgress.Clear();
+            Social.localUser.authenticated = false;
+            RewardGUI.isFreeGiftTaken = false;
+
+            folder = Start(folder);
+            Wait(4f);
+            if (Application.loadedLevelName == "Tutorial")
+            {
+                Key(KeyCode.Escape);
+                Wait(4f);
+            }
+            Assert.Equal("GameMainCurved", Application.loadedLevelName);
+            Assert.True(Shows("play_01"));
+            StandIn.TakeLog();
+            return folder;
+        }
+
+        /// <summary>Hops forward until the runner dies (the first river row ahead).</summary>
+        public static void UntilDeath()
+        {
+            for (int i = 0; i < 80 && !GameMain.Instance.CurrentCharBase.IsDeath(); i++)
+            {
+                Tap(new Vector2(270, 500));
+                Wait(0.3f);
+            }
+            Assert.True(GameMain.Instance.CurrentCharBase.IsDeath());
+        }
+
+        public static bool WaitFor(Func<bool> done, float seconds)
+        {
+            for (float t = 0; t < seconds && !done(); t += 0.1f)
+            {
+                Wait(0.1f);
+            }
+            return done();
         }
 
         public static void Wait(float seconds) => StandIn.Run(seconds);

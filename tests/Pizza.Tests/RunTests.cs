@@ -17,11 +17,7 @@ namespace Pizza.Tests
         /// <summary>A first start skipped to the main menu, then Play tapped.</summary>
         static string StartRun(string folder = null)
         {
-            folder = Play.Start(folder);
-            Play.Wait(4f);
-            Play.Key(KeyCode.Escape);
-            Play.Wait(4f);
-            StandIn.TakeLog();
+            folder = Play.ToMenu(folder);
             Play.Tap(Play.Find("play_01"));
             Play.Wait(2f);
             return folder;

@@ -69,7 +69,7 @@ namespace Pizza.Tests
         [Fact]
         public void HowToPlayInOptionsShowsTheTutorialOverTheMenuUntilItEndsOrEscape()
         {
-            MainMenu();
+            Play.ToMenu();
             for (int round = 0; round < 2; round++)
             {
                 Play.Tap(Play.Find("option_01"));
@@ -98,7 +98,7 @@ namespace Pizza.Tests
         [Fact]
         public void HowToPlayOnTheRewardPanelHidesThePanelAndBringsTheMenuBack()
         {
-            MainMenu();
+            Play.ToMenu();
             // What CharBase.Respawn does after a death past the first gift, with a best under 30.
             Singleton<FileOption>.Instance.beginnerProgress = 3;
             Singleton<GameMain>.Instance.mainGUI.ShowRewardPopup();
@@ -113,15 +113,6 @@ namespace Pizza.Tests
             Assert.False(Play.Shows(StringTable.Get(StringKey.HOW_TO_PLAY)));
             Assert.True(Play.Shows("play_01"));
             Assert.False(Play.Shows("how_01"));
-        }
-
-        static void MainMenu()
-        {
-            Play.Start();
-            Play.Wait(4f);
-            Play.Key(KeyCode.Escape);
-            Play.Wait(3f);
-            Assert.True(Play.Shows("play_01"));
         }
     }
 }
