@@ -147,7 +147,7 @@ namespace UnityEngine
             }
             else if (type.IsAssignableFrom(typeof(Texture2D)))
             {
-                blank = new Texture2D(128, 128);
+                blank = new Texture2D(90, 90);
             }
             else if (!type.IsAbstract && !typeof(Component).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
             {

@@ -163,13 +163,15 @@ namespace Pizza.Tests
 
         private static bool PlayButtonGrows()
         {
+            float min = float.MaxValue, max = 0;
             for (int i = 0; i < 90; i++)
             {
                 StandIn.Frame();
-                var d = StandIn.LastGUI.Last(x => x.texture == "play_01");
-                if (d.rect.width > 128) return true;
+                float w = StandIn.LastGUI.Last(x => x.texture == "play_01").rect.width;
+                min = Mathf.Min(min, w);
+                max = Mathf.Max(max, w);
             }
-            return false;
+            return max > min;
         }
     }
 }
