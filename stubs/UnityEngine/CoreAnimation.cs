@@ -4,22 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode
-    {
-        Default = 0,
-        Once = 1,
-        Clamp = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8,
-    }
-
-    /// <summary>An animation asset: only its length and wrap mode matter here.</summary>
+    /// <summary>An animation asset: only its length matters here.</summary>
     public class AnimationClip : Object
     {
         /// <summary>Seconds; settable in the stand-in.</summary>
         public float length { get; set; } = 1f;
-        public WrapMode wrapMode { get; set; }
     }
 
     /// <summary>One clip on an Animation: enabled while it plays.</summary>
@@ -31,7 +20,6 @@ namespace UnityEngine
         public float speed = 1f;
         public float time;
         public bool enabled;
-        public WrapMode wrapMode;
 
         public float length { get { return clip == null ? 0f : clip.length; } }
 
@@ -42,7 +30,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Plays clips by name; a Once clip stops (and rewinds) at its end, a Loop clip goes on.</summary>
+    /// <summary>Plays clips by name; each plays once: it stops (and rewinds) at its end, as nothing sets another wrap mode.</summary>
     public class Animation : Behaviour
     {
         private List<AnimationState> states = new List<AnimationState>();
@@ -71,7 +59,6 @@ namespace UnityEngine
                 states.Add(s);
             }
             s.clip = clip;
-            s.wrapMode = clip == null ? WrapMode.Default : clip.wrapMode;
         }
 
         public void RemoveClip(string clipName)
@@ -130,12 +117,7 @@ namespace UnityEngine
                     continue;
                 }
                 s.time += dt * s.speed;
-                WrapMode mode = s.wrapMode == WrapMode.Default ? WrapMode.Once : s.wrapMode;
-                if (mode == WrapMode.ClampForever)
-                {
-                    s.time = Math.Min(Math.Max(s.time, 0f), s.length);
-                }
-                else if (mode == WrapMode.Once && (s.time >= s.length || s.time < 0f))
+                if (s.time >= s.length || s.time < 0f)
                 {
                     s.enabled = false;
                     s.time = 0f;

@@ -65,11 +65,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            routine?.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in StandIn.coroutines.ToArray())
@@ -87,25 +82,6 @@ namespace UnityEngine
             StandIn.invokes.Add(new StandIn.Invocation { owner = this, method = methodName, due = Time.time + time, frame = Time.frameCount });
         }
 
-        public void CancelInvoke()
-        {
-            StandIn.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            StandIn.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return StandIn.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     /// <summary>Base of what a coroutine may yield.</summary>

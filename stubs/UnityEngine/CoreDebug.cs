@@ -14,11 +14,6 @@ namespace UnityEngine
             StandIn.Log(message == null ? "Null" : message.ToString());
         }
 
-        public static void LogWarning(object message)
-        {
-            StandIn.Log("Warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             StandIn.Log("Error: " + message);

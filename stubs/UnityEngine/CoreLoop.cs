@@ -437,7 +437,7 @@ namespace UnityEngine
                 if (b is MonoBehaviour mb)
                 {
                     mb.StopAllCoroutines();
-                    mb.CancelInvoke();
+                    invokes.RemoveAll(i => ReferenceEquals(i.owner, mb));
                     if (b.awake)
                     {
                         Send(b, Msg.OnDestroy);

@@ -9,8 +9,6 @@ namespace UnityEngine
     /// <summary>Base of every engine object; a destroyed object compares equal to null.</summary>
     public class Object
     {
-        private static int nextId;
-        private int id = ++nextId;
         private string objName = "";
         internal bool destroyed;
 
@@ -18,11 +16,6 @@ namespace UnityEngine
         {
             get { return objName; }
             set { objName = value; }
-        }
-
-        public int GetInstanceID()
-        {
-            return id;
         }
 
         public override string ToString()
@@ -96,7 +89,6 @@ namespace UnityEngine
                 return (Object)map[original];
             }
             Object asset = (Object)original.MemberwiseClone();
-            asset.id = ++nextId;
             asset.name = original.name + "(Clone)";
             for (Type t = asset.GetType(); t != typeof(Object); t = t.BaseType)
             {

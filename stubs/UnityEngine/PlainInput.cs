@@ -39,17 +39,4 @@ namespace UnityEngine
         Spanish = 34,
         Unknown = 42,
     }
-
-    public enum ScaleMode
-    {
-        StretchToFill = 0,
-        ScaleAndCrop = 1,
-        ScaleToFit = 2,
-    }
-
-    public enum Space
-    {
-        World = 0,
-        Self = 1,
-    }
 }
