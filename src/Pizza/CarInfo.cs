@@ -79,7 +79,9 @@ namespace Talmeria.Pizza
         public void Update(Vector3 curBlockPos)
         {
             // Reseeding from the block's z makes every random draw in this update repeat for the
-            // same block position, so lanes replay identically on a revisit.
+            // same block position, so lanes replay identically on a revisit. The rest of the game
+            // goes on from a value taken before the reseed, restored at the end.
+            int nextSeed = Random.Range(int.MinValue, int.MaxValue);
             Random.seed = (int)curBlockPos.z;
             // A zero nextTime marks the first update; direction and speed are picked once and the
             // first car waits 0 to 1 second.
@@ -105,6 +107,7 @@ namespace Talmeria.Pizza
                 offset *= Util.ReverseWeight(Singleton<GameMain>.Instance.CurrentCharBase.ability.carSpeedWeight);
                 nextTime = Time.time + offset;
             }
+            Random.seed = nextSeed;
         }
 
         //=================================================================

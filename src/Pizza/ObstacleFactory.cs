@@ -158,7 +158,9 @@ namespace Talmeria.Pizza
 		/// create new obstacle
 		public static GameObject CreateRandomHomeless()
 		{
-			// Reseeds from whole seconds, so calls within the same second repeat the same pick.
+			// Reseeds from whole seconds, so calls within the same second repeat the same pick. The
+			// rest of the game goes on from a value taken before the reseed, restored at the end.
+			int nextSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
 			UnityEngine.Random.seed = (int)Time.time;
 
 			GameObject go = null;
@@ -169,12 +171,14 @@ namespace Talmeria.Pizza
 			case 2:	go = ObstacleFactory.CreateObstacle(ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_3);	break;
 			}
 			
+			UnityEngine.Random.seed = nextSeed;
 			return go;
 		}
 
 		/// create new obstacle
 		public static GameObject CreateObstacleOnForest()
 		{
+			int nextSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
 			UnityEngine.Random.seed = (int)Time.time;
 
 			GameObject go = null;
@@ -194,6 +198,7 @@ namespace Talmeria.Pizza
 				go = ObstacleFactory.CreateObstacle(ObstacleType.OBSTACLE_TYPE.JUWEL);			// gems probability
 			}
 
+			UnityEngine.Random.seed = nextSeed;
 			return go;
 		}
 		

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Talmeria.Pizza;
@@ -235,13 +236,16 @@ namespace Pizza.Tests
             Play.Tap(Play.Find("100_01"));
             Play.Wait(3f);
 
+            var drawn = new List<string> { StandIn.LastGUI.First(d => d.Kind == "label").text };
             for (int i = 0; i < 2; i++)
             {
                 Assert.True(Play.Shows("ch_reload_01"));
                 Play.Tap(Play.Find("ch_reload_01"));
                 Play.Wait(3f);
+                drawn.Add(StandIn.LastGUI.First(d => d.Kind == "label").text);
             }
             Assert.False(Play.Shows("ch_reload_01"));
+            Assert.True(drawn.Distinct().Count() > 1, string.Join(", ", drawn));
             Assert.Equal(0, GameMain.Instance.Gold);
 
             Play.Tap(Play.Find("back_01"));

@@ -169,6 +169,16 @@ namespace Pizza.Tests
             Assert.Equal(1.4f, lion.gangJumpTimeWeight);
             Assert.Equal(0.7f, CharManager.Instance.Load(CharManager.CharType.SMARTPENGUIN, false).GetComponent<CharBase>().ability.jumpTimeWeight);
             Assert.Equal(0f, CharManager.Instance.Load(CharManager.CharType.STREETMAN, false).GetComponent<CharBase>().ability.pizzaAddInterval);
+
+            // A thief takes all but one pizza from an ordinary character, one from the panda.
+            var runner = Game.CurrentCharBase;
+            foreach (var (c, left) in new[] { (CharManager.CharType.STREETMAN, 1), (CharManager.CharType.SLEEPYPANDA, 4) })
+            {
+                while (runner.GetPizzaCount() < 5) runner.AddPizza();
+                var ability = CharManager.Instance.Load(c, false).GetComponent<CharBase>().ability;
+                runner.PizzaGiveToNpc(Random.Range(ability.pizzaDefenceMin, ability.pizzaDefenceMax));
+                Assert.Equal(left, runner.GetPizzaCount());
+            }
         }
 
         [Fact]
