@@ -221,7 +221,7 @@ namespace Talmeria.Pizza
 					{
 					case BlockInfo.BlockType.FOREST:
 					case BlockInfo.BlockType.WALK_ROAD:
-						Vector3 blockCenterPos = instance.transform.position + Vector3.forward * (i * Up.Singleton<MapEngine>.Instance.BlockSizeZ);
+						Vector3 blockCenterPos = instance.transform.position + Vector3.forward * ((blockInfo.types.Length - 1 - i) * Up.Singleton<MapEngine>.Instance.BlockSizeZ);
 						List<Vector3> list = GetEmptyBlockLeft(blockCenterPos);
 						if(list.Count > 0)
 						{
@@ -241,7 +241,7 @@ namespace Talmeria.Pizza
 					{
 					case BlockInfo.BlockType.FOREST:
 					case BlockInfo.BlockType.WALK_ROAD:
-						Vector3 blockCenterPos = instance.transform.position + Vector3.forward * (i * Up.Singleton<MapEngine>.Instance.BlockSizeZ);
+						Vector3 blockCenterPos = instance.transform.position + Vector3.forward * ((blockInfo.types.Length - 1 - i) * Up.Singleton<MapEngine>.Instance.BlockSizeZ);
 						List<Vector3> list = GetEmptyBlockRight(blockCenterPos);
 						if(list.Count > 0)
 						{
@@ -306,8 +306,8 @@ namespace Talmeria.Pizza
 				// rubble *** -> 직접 동적으로 생성하기로 결정..
 				if(blockInfo.types[i] == BlockInfo.BlockType.FOREST && Random.Range(0, 100) < 60)
 				{
-					// Offset uses (Length - (i + 1)), reversed from CreateHomeless, which offsets
-					// by i.
+					// Offset uses (Length - (i + 1)), as CreateHomeless does: lane i counts from
+					// the block's far end.
 					pos = instance.transform.position + Vector3.forward
 						* ((blockInfo.types.Length - (i + 1)) * Up.Singleton<MapEngine>.Instance.BlockSizeZ);
 					// Rubble x is picked across the whole ±2.5 block width and is not checked

@@ -412,8 +412,8 @@ namespace Talmeria.Pizza
 			}
 
 			// If the player makes no forward progress for 5 seconds plus the ability adjustment,
-			// one time-out NPC is spawned. The timer then restarts, so another NPC follows at the
-			// same interval.
+			// one time-out NPC is spawned. The timer then restarts 2.5 seconds in the past, so while
+			// the player stays idle another NPC follows every 2.5 seconds plus the adjustment.
 			if( this.IsPlayer() && lastForwardTime + 5f + Singleton<GameMain>.Instance.CurrentCharBase.ability.timeOutAdjust < Time.time ) {
 				Up.Singleton<MapEngine>.Instance.AddTimeOutNPC( 1 );
 				lastForwardTime = Time.time - PIZZA_HEIGHT;
@@ -1428,9 +1428,9 @@ namespace Talmeria.Pizza
 
 					int curScore = Singleton< GameMain >.Instance.Score;
 					pizzaCount = PizzaGiveToCheckPoint();
-					// A checkpoint adds 5 to the score after the delivered pizzas have been
-					// subtracted. The best single delivery is kept for the achievement check on
-					// death.
+					// The score read before the delivery is written back plus 5, so the delivered
+					// pizzas stay counted in it. The best single delivery is kept for the
+					// achievement check on death.
 					Singleton< GameMain >.Instance.Score = curScore + 5;
 
 					if( deliverOnce < pizzaCount ) {
@@ -2129,7 +2129,8 @@ namespace Talmeria.Pizza
 			int pizzaCount = GetPizzaCount();
 
 			// Slot 0 keeps its box, so after a delivery the stack is back to one pizza. The score
-			// still loses the full count, which includes that kept box.
+			// loses the full count, which includes that kept box; the checkpoint caller writes its
+			// earlier score back.
 			for( int i = 1; i < curPizzaIdx; i++ ) {
 				Destroy( pizzas[ i ].transform.GetChild( 0 ).gameObject );
 			}

@@ -74,8 +74,8 @@ namespace Talmeria.Pizza
 			set
 			{
 				score_.Value = value;
-				// Uses <= so the best score follows the current score even when they are equal.
-				if(TopScore <= score_.Value)
+				// Uses < so a score that only ties the best is not taken as a new record.
+				if(TopScore < score_.Value)
 				{
 					TopScore = score_.Value;
 					// The new-record popup shows at most once per game. It needs a score above 20

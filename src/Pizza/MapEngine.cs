@@ -278,9 +278,10 @@ namespace Talmeria.Pizza {
 			for(int i = 0; i < blockList.Count; i++ ) {
 				for(int j = 0; j < blockList[i].blockInfo.types.Length; j++ ) {
 					if( blockList[i].blockInfo.types[j] == BlockInfo.BlockType.RIVER ) {
-						// Row j of a block lies at the block's z plus 39 * j.
-						if( Mathf.Abs(curCharPos.z - (blockList[i].blockInfo.transform.position.z + MapEngine.Instance.BlockSizeZ * j)) < minVal ) {
-							minVal = Mathf.Abs(curCharPos.z - (blockList[i].blockInfo.transform.position.z + MapEngine.Instance.BlockSizeZ * j)); 
+						// Rows count from the block's far end, as in FindBlockIndex: row j lies at
+						// the block's z plus 39 * (Length - 1 - j).
+						if( Mathf.Abs(curCharPos.z - (blockList[i].blockInfo.transform.position.z + MapEngine.Instance.BlockSizeZ * (blockList[i].blockInfo.types.Length - 1 - j))) < minVal ) {
+							minVal = Mathf.Abs(curCharPos.z - (blockList[i].blockInfo.transform.position.z + MapEngine.Instance.BlockSizeZ * (blockList[i].blockInfo.types.Length - 1 - j))); 
 						}
 					}
 				}

@@ -158,10 +158,11 @@ namespace Talmeria.Pizza
 		/// create new obstacle
 		public static GameObject CreateRandomHomeless()
 		{
-			// Reseeds from whole seconds, so calls within the same second repeat the same pick. The
-			// rest of the game goes on from a value taken before the reseed, restored at the end.
+			// Reseeds from whole seconds plus a value drawn for this call, so calls within the same
+			// second still pick apart. The rest of the game goes on from that drawn value, restored
+			// at the end.
 			int nextSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
-			UnityEngine.Random.seed = (int)Time.time;
+			UnityEngine.Random.seed = (int)Time.time + nextSeed;
 
 			GameObject go = null;
 			// Int Range(0, 3) yields 0..2, one case for each walking variant.
@@ -179,7 +180,7 @@ namespace Talmeria.Pizza
 		public static GameObject CreateObstacleOnForest()
 		{
 			int nextSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
-			UnityEngine.Random.seed = (int)Time.time;
+			UnityEngine.Random.seed = (int)Time.time + nextSeed;
 
 			GameObject go = null;
 			

@@ -25,7 +25,7 @@ namespace Talmeria.Pizza
 					GameObject.Destroy(i_iter);
 			}
 			instances.Clear();
-			// Set to null so that a later RewindPosition call returns early.
+			// Set to null so that a later RewindPosition or AddNewObstacle call returns early.
 			instances = null;
 		}
 		
@@ -75,6 +75,8 @@ namespace Talmeria.Pizza
 		/// add new obstacle
 		public void AddNewObstacle(Vector3 blockCenterPos, BlockInfo.BlockType blockType, bool noGems = false)
 		{
+			if(instances == null)	return;
+			
 			List<Vector3> emptyPositions = GetEmptyBlockPositons(blockCenterPos);
 			// Returns when every side slot is occupied, and the factory is never called.
 			if(emptyPositions == null || emptyPositions.Count < 1) return;

@@ -134,7 +134,7 @@ namespace Talmeria.Pizza
 					if (IsOverlapObject(raft, pre)) {
 						// Moves the new raft behind the previous one on the side it comes from,
 						// leaving a gap based on the previous raft's length.
-						raftPos.x = pre.transform.position.x - RaftFactory.GetObjectSize(raft) * Singleton<MapEngine>.Instance.BlockSizeX * 0.5f - (RaftFactory.GetObjectSize(pre) * Singleton<MapEngine>.Instance.BlockSizeX - Singleton<MapEngine>.Instance.BlockSizeX * 1.0f);
+						raftPos.x = pre.transform.position.x - RaftFactory.GetObjectSize(raft) * Singleton<MapEngine>.Instance.BlockSizeX * 0.5f - (RaftFactory.GetObjectSize(pre) * Singleton<MapEngine>.Instance.BlockSizeX + Singleton<MapEngine>.Instance.BlockSizeX * 1.0f);
 						raft.transform.position = raftPos;
 					}
 				}

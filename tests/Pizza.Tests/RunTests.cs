@@ -260,13 +260,41 @@ namespace Pizza.Tests
             Assert.False((bool)banner.GetValue(Game.mainGUI));
             Game.Score = 30;
             Assert.Equal("Best 30", Game.TopScoreToString);
-            Assert.True((bool)banner.GetValue(Game.mainGUI));
+            Assert.False((bool)banner.GetValue(Game.mainGUI));
 
-            banner.SetValue(Game.mainGUI, false);
             Game.Score = 31;
             Assert.Equal(31, Game.TopScore);
             Assert.Equal("31", Game.ScoreToString);
+            Assert.True((bool)banner.GetValue(Game.mainGUI));
+            banner.SetValue(Game.mainGUI, false);
+            Game.Score = 32;
             Assert.False((bool)banner.GetValue(Game.mainGUI));
+        }
+
+        [Fact]
+        public void BystandersAndForestObstaclesAreRolledAndPlacedPerLane()
+        {
+            StartRun();
+            // A block with a river lane at its far end and a forest lane at its near end.
+            var go = new GameObject("lanes");
+            go.transform.position = new Vector3(0, 0, 5000);
+            var info = go.AddComponent<BlockInfo>();
+            info.types = new[] { BlockInfo.BlockType.RIVER, BlockInfo.BlockType.FOREST };
+            BlockElement.ResetBlockCount();
+            typeof(BlockElement).GetField("createdBlockCount", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 20);
+            new BlockElement { instance = go, blockInfo = info, depth = 2 }.CreateRealtimeObject();
+            var bystanders = GameObject.FindGameObjectsWithTag("Thief").Where(t => t.transform.position.z >= 5000).ToList();
+            Assert.Equal(2, bystanders.Count);
+            Assert.All(bystanders, b => Assert.Equal(5000f, b.transform.position.z));
+
+            // Rolls made within one second differ.
+            Assert.True(Enumerable.Range(0, 10).Select(_ => ObstacleFactory.CreateRandomHomeless().name).Distinct().Count() > 1);
+            Assert.True(Enumerable.Range(0, 40).Select(_ => ObstacleFactory.CreateObstacleOnForest()?.GetComponent<ObstacleType>().myType).Distinct().Count() > 1);
+
+            var released = new ObstacleInfo();
+            released.Release();
+            for (int i = 0; i < 5; i++) released.AddNewObstacle(new Vector3(0, 0, 6000), BlockInfo.BlockType.FOREST);
+            AssertNoErrors();
         }
 
         [Fact]
