@@ -31,8 +31,8 @@ namespace Talmeria.Pizza
         public bool successDelivery_300;      // 300개 배달 성공  
 
         /// <summary>
-        /// Single fields shared by every running _SendAchivement, so one OnReportResult call
-        /// releases each run that is waiting at that moment.
+        /// Single fields shared by every _SendAchivement run, so a run waits for the one before
+        /// it to end.
         /// </summary>
         private bool isWait;    // 결과 리턴을 기다리고 있음?
         private bool isResult;  // 결과(리턴값)
@@ -67,6 +67,10 @@ namespace Talmeria.Pizza
             // tiers but still tries the delivery ones. A failed unlock at 1, or any failed
             // delivery, ends the run. Each success is saved at once, so a later failure never
             // resends it. E.g. unlockCharCount 6 with no flags set sends 5, then 1.
+            while (processing)
+            {
+                yield return 0;
+            }
             processing = true;
             Debug.Log("_SendAchivement()");
 
@@ -136,6 +140,7 @@ namespace Talmeria.Pizza
                 // 잠금 해제 실패
                 if (!isResult)
                 {
+                    processing = false;
                     yield break;
                 }
 

@@ -22,6 +22,7 @@ namespace Talmeria.Pizza
 		private string		achievementID;
 		private int			achievementStep;
 		private long		sendScore;
+		private bool		achievementReported;
 		private Queue<string> ahiQ = new Queue<string>();
 		private AFTER_LOGIN	afterLogin;
 		
@@ -89,6 +90,9 @@ namespace Talmeria.Pizza
 				{
 					Singleton<FileOption>.Instance.isNotAutoGoogleLogin	= true;
 					Singleton<GameMain>.Instance.SaveToFile_Option();
+				}else if(afterLogin == AFTER_LOGIN.ACHIEVEMENT)
+				{
+					Singleton<Achievement>.Instance.OnReportResult(false);
 				}
 
 				Singleton<Event>.Instance.NotifyObservers(GameMain.EventList.LOADING_END, this);
@@ -127,6 +131,7 @@ namespace Talmeria.Pizza
 		{
 			Singleton<Event>.Instance.NotifyObservers(GameMain.EventList.LOADING_END, this);
 			isLoading	= false;
+			achievementReported	= success;
 
 			Singleton<Achievement>.Instance.OnReportResult(success);
 		}
@@ -179,7 +184,6 @@ namespace Talmeria.Pizza
 				}
 
 				string achievID = ahiQ.Dequeue();
-				achievementID	= achievID;
 				if(Singleton<FileOption>.Instance.IsContainsCompleteAchievement(achievID))
 				{
 					continue;
@@ -192,9 +196,24 @@ namespace Talmeria.Pizza
 					yield return new WaitForSeconds(0.1f);
 				}
 
-				ReportAchievementProgress(achievementID);
-				Singleton<FileOption>.Instance.AddCompleteAchievement(achievID);
-				Singleton<GameMain>.Instance.SaveToFile();
+				// Sent only while signed in, and saved as complete only once the report has
+				// succeeded, so one not sent goes again when it is next queued.
+				achievementReported	= false;
+				if(UnityEngine.Social.localUser.authenticated)
+				{
+					achievementID	= achievID;
+					ReportAchievementProgress(achievementID);
+					while(isLoading)
+					{
+						yield return new WaitForSeconds(0.1f);
+					}
+				}
+
+				if(achievementReported)
+				{
+					Singleton<FileOption>.Instance.AddCompleteAchievement(achievID);
+					Singleton<GameMain>.Instance.SaveToFile();
+				}
 			}
 		}
 
@@ -202,6 +221,7 @@ namespace Talmeria.Pizza
 		{
 			if(isLoading)
 			{
+				Singleton<Achievement>.Instance.OnReportResult(false);
 				return;
 			}
 

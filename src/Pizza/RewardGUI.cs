@@ -255,6 +255,7 @@ namespace Talmeria.Pizza
 		public void ShowReward(bool bContinue, bool bEarn, bool bGacha)
 		{
 			isShowTimeAlarm = false;
+			isShowLikeUs = false;
 			// gachaShowTurn cycles 0, 1, 2 across calls to decide what occupies the third slot.
 			// Turn 0 shows the box if offered, otherwise the gift countdown. Turn 1 always shows
 			// the countdown. Turn 2 shows the like prompt at likeUsStep 1, otherwise a coin flip
@@ -339,8 +340,9 @@ namespace Talmeria.Pizza
 			}
 			else
 			{
-				// When no gift is ready, the like prompt is added with a 60% chance.
-				if (Random.value > 0.4f)
+				// When no gift is ready, the like prompt is added with a 60% chance, but only to a
+				// third slot that neither the box nor the countdown holds.
+				if (Random.value > 0.4f && !isShowGacha && !isShowTimeAlarm)
 				{
 					isShowLikeUs = true;
 				}
@@ -479,7 +481,7 @@ namespace Talmeria.Pizza
 			{
 				// The free continue reuses the continue branch of OnVungleEnd directly, skipping
 				// the rewarded video.
-				vungleEventButton = btContinue;
+				vungleEventButton = btFreeContinue;
 				OnVungleEnd();
 			}
 			else if (button == btEarn)
@@ -553,7 +555,7 @@ namespace Talmeria.Pizza
 				Singleton<GameMain>.Instance.SaveToFile();
 				Singleton<GameMain>.Instance.LastEarnTime = Time.realtimeSinceStartup;
 			}
-			else if (vungleEventButton == btContinue)
+			else if (vungleEventButton == btContinue || vungleEventButton == btFreeContinue)
 			{
 				// The first continue ends the beginner stage and is saved, so the free continue is
 				// not offered again.
@@ -568,7 +570,8 @@ namespace Talmeria.Pizza
 				Singleton<TouchToPlayGUI>.Instance.SetShow(true);
 				Singleton<TouchToPlayGUI>.Instance.SetCallBack(OnTouchToPlay);
 			}
-			Singleton<AnalyticsManager>.Instance.SendAdWatched();
+			if (vungleEventButton != btFreeContinue)
+				Singleton<AnalyticsManager>.Instance.SendAdWatched();
 		}
 
 		public void OnTouchToPlay()

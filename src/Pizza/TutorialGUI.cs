@@ -54,7 +54,7 @@ namespace Talmeria.Pizza
 
         /// <summary>
         /// Horizontal hand offset in pixels, subtracted from xpos; it grows while HandLeft and
-        /// shrinks while HandRight, so it starts from zero only once per component instance.
+        /// shrinks while HandRight, and starts from zero at each showing.
         /// </summary>
         protected float slide = 0;
         /// <summary>
@@ -240,6 +240,7 @@ namespace Talmeria.Pizza
         protected IEnumerator _ShowTutorial()
         {
             SetShow(true);
+            slide = 0;
 
             MakeCharSelectScene();
 
@@ -430,7 +431,7 @@ namespace Talmeria.Pizza
             }
 
             // obj의 각도 변화가 있는가?
-            if (!Util.Same(transform.eulerAngles.y, curAngle))
+            if (!Util.Same(tutor.transform.eulerAngles.y, curAngle))
             {
                 // 각도 갱신
                 tutor.transform.eulerAngles = new Vector3(tutor.transform.eulerAngles.x, curAngle, tutor.transform.eulerAngles.z);
@@ -505,7 +506,7 @@ namespace Talmeria.Pizza
 
         /// <summary>
         /// Also called when the demo ends; the null checks allow repeat calls, and the main camera
-        /// is re-enabled even if nothing was built.
+        /// is re-enabled and the overlay hidden even if nothing was built.
         /// </summary>
         public void ReleaseScene()
         {
@@ -536,6 +537,7 @@ namespace Talmeria.Pizza
                 tutor = null;
             }
             Talmeria.Up.Singleton<Talmeria.Up.Camera>.Instance.Main.enabled = true;
+            SetShow(false);
         }
         #region 쉐이더 설정
 

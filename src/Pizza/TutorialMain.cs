@@ -70,11 +70,11 @@ namespace Talmeria.Pizza
             if ( ( check && !tutorialGUI.IsShow() )
                   || Input.GetKeyDown(KeyCode.Escape) )
             {
-                // Removes the GUI and destroys this object; the load coroutine below starts on the
-                // same frame.
+                // Removes the GUI and destroys this object, which would stop its coroutines, so
+                // the load coroutine runs on the loading GUI, kept across level loads.
                 ReleaseIntroScene();
 
-                StartCoroutine(LoadGameMain());
+                LoadingGUI.Instance.StartCoroutine(LoadGameMain());
             }
 	    }
 

@@ -193,15 +193,21 @@ namespace Pizza.Tests
         }
 
         [Fact]
-        public void LikeUsOnTheThirdPanelOpensThePageAndLeavesTheSlot()
+        public void LikeUsHasTheThirdSlotToItselfOnTheThirdPanelOpensThePageAndLeavesTheSlot()
         {
             string folder = Play.ToMenu();
             var reward = new RewardGUI();
             UIRoot.Instance.AddChild(reward, -99);
             FileOption.Instance.lastFreeGiftTime = DateTime.Now.Ticks;
             FileOption.Instance.likeUsStep = 1;
-            for (int i = 0; i < 3; i++) reward.ShowReward(false, false, false);
-            Play.Wait(0.5f);
+            // Box, countdown, like, then again: the third slot holds one of them at a time.
+            for (int i = 0; i < 6; i++)
+            {
+                reward.ShowReward(false, false, i % 3 == 0);
+                Play.Wait(0.5f);
+                bool countdown = StandIn.LastGUI.Any(d => d.text != null && d.text.StartsWith("FREE GIFT IN"));
+                Assert.Equal(1, new[] { Play.Shows("random_ch_01"), countdown, Play.Shows("like_01") }.Count(b => b));
+            }
 
             StandIn.TakeLog();
             Play.Tap(Play.Find("like_01"));
@@ -209,6 +215,24 @@ namespace Pizza.Tests
             Assert.Contains("\"likeUsStep\":2", File.ReadAllText(Path.Combine(folder, "files", "Option.sav")));
             Assert.False(Play.Shows("like_01"));
             Assert.False(Play.Shows("FACEBOOK"));
+        }
+
+        [Fact]
+        public void AQueuedAchievementIsSentOnlySignedInAndSavedAsCompleteOnceReported()
+        {
+            Play.ToMenu();
+            string id = GPGSIds.achievement_fatty_piggy;
+            Social.localUser.authenticated = false;
+            GooglePlayManager.Instance.QueueAchi(id);
+            Play.Wait(1f);
+            Assert.False(GPGSHelper.AchievementProgress.ContainsKey(id));
+            Assert.False(FileOption.Instance.IsContainsCompleteAchievement(id));
+
+            Social.localUser.authenticated = true;
+            GooglePlayManager.Instance.QueueAchi(id);
+            Play.Wait(1f);
+            Assert.Equal(100, GPGSHelper.AchievementProgress[id]);
+            Assert.True(FileOption.Instance.IsContainsCompleteAchievement(id));
         }
 
         [Fact]

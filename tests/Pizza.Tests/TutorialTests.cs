@@ -56,9 +56,12 @@ namespace Pizza.Tests
             Play.Start();
             Play.Wait(4.5f);
             Assert.True(Play.Shows("hand_01"));
+            bool loadEnded = false;
+            Singleton<Talmeria.Up.Event>.Instance.RegisterObserver(GameMain.EventList.LOADING_END, a => loadEnded |= a[0] is TutorialMain, false);
             Play.Key(KeyCode.Escape);
             Play.Wait(2f);
 
+            Assert.True(loadEnded);
             Assert.Equal("GameMainCurved", Application.loadedLevelName);
             Assert.True(Play.Shows("play_01"));
             Assert.False(Play.Shows(StringTable.Get(StringKey.HOW_TO_PLAY)));
@@ -93,6 +96,23 @@ namespace Pizza.Tests
                 Assert.True(Singleton<Talmeria.Up.Camera>.Instance.Main.enabled);
                 Assert.Equal(1f, Time.timeScale);
             }
+        }
+
+        [Fact]
+        public void ReleasingTheSceneWhileTheTutorialShowsHidesItAndItCanShowAgain()
+        {
+            Play.ToMenu();
+            var gui = new GameObject("Tutorial").AddComponent<TutorialGUI>();
+            UIRoot.Instance.AddChild(gui, 1000);
+            gui.ShowTutorial();
+            Play.Wait(1f);
+            gui.ReleaseScene();
+            Play.Wait(0.5f);
+            Assert.False(Play.Shows(StringTable.Get(StringKey.HOW_TO_PLAY)));
+
+            gui.ShowTutorial();
+            Play.Wait(1f);
+            Assert.True(Play.Shows("hand_01"));
         }
 
         [Fact]
