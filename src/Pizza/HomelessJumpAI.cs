@@ -141,10 +141,10 @@ namespace Talmeria.Pizza
 			base.DoJumpEnd();
 
 			//	and get Pizza is no environment state
-			if (CurState != AIState.GET_PIZZA)
+			if (CurState != AIState.GET_PIZZA && CurState != AIState.ESCAPE)
 			{
-				// A finished jump hands control back to DECISION, except in GET_PIZZA, whose own
-				// loop waits on IsJumping and starts the next hop itself.
+				// A finished jump hands control back to DECISION, except in GET_PIZZA and ESCAPE,
+				// whose own loops wait on IsJumping and start the next hop themselves.
 				CurState = AIState.DECISION;
 			}
 		}

@@ -185,9 +185,9 @@ namespace Talmeria.Pizza
                         if (isRemake)
                         {
                             isRemake = false;
-                            // The restarted build is a separate coroutine, so _MakePath resumes as
-                            // soon as this one breaks, before the new map is finished.
-                            StartCoroutine(MakeBlockMap());
+                            // Waits for the restarted build, so _MakePath resumes only once the new
+                            // map is finished.
+                            yield return StartCoroutine(MakeBlockMap());
 
                             yield break;
                         }
@@ -320,10 +320,12 @@ namespace Talmeria.Pizza
                 }
                 else if (CurPathMode == Pathfinder.PathMode.HOMELESS_RUNAWAY_FROM_GANG)
                 {
-                    // The error is only logged; with myX still -1 the indexing below throws.
+                    // With myX still -1 there is no start cell, so the build ends here and the
+                    // search finds no path.
                     if (myX < 0)
                     {
                         Debug.LogError("HOMELESS_RUNAWAY_FROM_GANG : myX none");
+                        yield break;
                     }
 
                     goalX = myX;
@@ -359,6 +361,7 @@ namespace Talmeria.Pizza
                     if (myX < 0)
                     {
                         Debug.LogError("HOMELESS_RUNAWAY_FROM_GANG_REV : myX none");
+                        yield break;
                     }
 
                     goalX = myX;
@@ -457,7 +460,7 @@ namespace Talmeria.Pizza
                     if (isRemake)
                     {
                         isRemake = false;
-                        StartCoroutine(FindShortPath());
+                        yield return StartCoroutine(FindShortPath());
 
                         yield break;
                     }
@@ -502,10 +505,10 @@ namespace Talmeria.Pizza
                 yield break;
 
             // If the goal cell was blocked, the goal was redirected to an open node, so this
-            // lookup can still succeed.
+            // lookup can still succeed; a goal that is not open leaves shortPath empty.
             AStarMapInfo goal = GetOpenElement(goalX, goalZ);
 
-            while (goal.parent != null)
+            while (goal != null && goal.parent != null)
             {
                 // Walking parents back to the root and inserting at the front orders the path from
                 // the first step to the goal.

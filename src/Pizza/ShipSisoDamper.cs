@@ -34,9 +34,9 @@ namespace Talmeria.Pizza
 			case "right":	dir = Dir.RIGHT;	break;
 			}
 			
-			// Captures the resting height on every shock; a shock that arrives mid-motion uses the
-			// displaced height as its new base.
-			originY = this.transform.position.y;
+			// Captures the resting height only when no shock is running; a shock that arrives
+			// mid-motion keeps the base of the running one.
+			if(isShock == false)	originY = this.transform.position.y;
 			accTime = 0.0f;
 			isShock = true;
 			isDown = true;

@@ -68,6 +68,7 @@ namespace Talmeria.Pizza
             {
                 if (!audioSrc.isPlaying)
                     audioSrc.Play();
+                isPlaying = true;
 
                 audioSrc.volume = Sound.Instance.SfxVolume * ((audioSrc.maxDistance - distance) / audioSrc.maxDistance);
             }

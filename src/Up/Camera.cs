@@ -119,11 +119,11 @@ namespace Talmeria.Up
             while (Time.time < startTime + shakeTime)
             {
                 Vector3 newAddPos = new Vector3(Random.Range(-range, range), Random.Range(-range, range), Random.Range(-range, range));
-                // Translate works in the camera's local space. Each offset is undone after the
-                // interval, so the net movement is zero.
-                Main.transform.Translate(newAddPos);
+                // The offset is added in world space, so undoing it after the interval returns the
+                // camera even if a look-at turned it meanwhile; the net movement is zero.
+                Main.transform.position += newAddPos;
                 yield return new WaitForSeconds(interval);
-                Main.transform.Translate(-newAddPos);
+                Main.transform.position -= newAddPos;
             }
             isShaking = false;
         }

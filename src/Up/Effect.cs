@@ -30,7 +30,7 @@ namespace Talmeria.Up
                     camera2D_.farClipPlane = 100f;
                     camera2D_.clearFlags = CameraClearFlags.Depth;
                     camera2D_.renderingPath = RenderingPath.Forward;
-                    camera2D_.cullingMask = UnityEngine.LayerMask.NameToLayer("Effect2D");
+                    camera2D_.cullingMask = 1 << UnityEngine.LayerMask.NameToLayer("Effect2D");
                     transform.position = EFFECT_CAMERA_2D_POS;
                     tag = Tags.GetTagStr(Tags.Tag.EffectCamera2D);
                 }
@@ -78,7 +78,7 @@ namespace Talmeria.Up
                     camera3D_.farClipPlane = mainCam.farClipPlane;
                     camera3D_.clearFlags = CameraClearFlags.Depth;
                     camera3D_.renderingPath = RenderingPath.Forward;
-                    camera3D_.cullingMask = UnityEngine.LayerMask.NameToLayer("Effect3D");
+                    camera3D_.cullingMask = 1 << UnityEngine.LayerMask.NameToLayer("Effect3D");
                 }
                 return camera3D_;
             }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Talmeria.Pizza;
 using Talmeria.Up;
 using UnityEngine;
@@ -93,6 +95,8 @@ namespace Pizza.Tests
             Assert.Equal(500f, fx.Camera2D.transform.position.y);
             Assert.Same(main.transform, fx.Camera3D.transform.parent);
             Assert.Equal("EffectCamera3D", fx.Camera3D.gameObject.tag);
+            Assert.Equal(LayerMask.GetMask("Effect2D"), fx.Camera2D.cullingMask);
+            Assert.Equal(LayerMask.GetMask("Effect3D"), fx.Camera3D.cullingMask);
             main.fieldOfView = 33f;
             StandIn.Frame();
             Assert.Equal(33f, fx.Camera3D.fieldOfView);
@@ -151,6 +155,14 @@ namespace Pizza.Tests
             siso.Shock("center");
             for (int i = 0; i < 20; i++) { StandIn.Frame(); minY = Mathf.Min(minY, ship.transform.position.y); }
             Assert.Equal(6.1f, minY, 3);
+            Assert.Equal(10f, ship.transform.position.y, 3);
+
+            // A shock landing mid-dip keeps the resting height.
+            siso.Shock("center");
+            StandIn.Frame();
+            StandIn.Frame();
+            siso.Shock("center");
+            for (int i = 0; i < 20; i++) StandIn.Frame();
             Assert.Equal(10f, ship.transform.position.y, 3);
 
             float minTilt = 0f, maxTilt = 0f;
@@ -216,6 +228,22 @@ namespace Pizza.Tests
         }
 
         [Fact]
+        public void SoundRiverControlStopsTheLoopingRiverSoundNearTheRiver()
+        {
+            Play.ToMenu();
+            AudioSource src = Singleton<SoundRiverControl>.Instance.GetComponent<AudioSource>();
+            Transform runner = Singleton<GameMain>.Instance.CurrentCharacter.transform;
+            Vector3 pos = runner.position;
+            for (int row = 0; row < 40 && MapEngine.Instance.GetDistanceFromRiver(pos) >= 120f; row++) pos.z = row * 39f;
+            runner.position = pos;
+            Play.Wait(0.1f);
+            Assert.True(src.isPlaying);
+            Singleton<SoundRiverControl>.Instance.StopRiverSound();
+            Play.Wait(0.1f);
+            Assert.False(src.isPlaying);
+        }
+
+        [Fact]
         public void PenguinAIHopsOnItsOwnAndGainsAPizzaASecond()
         {
             Play.ToMenu();
@@ -258,6 +286,65 @@ namespace Pizza.Tests
             StandIn.Frame();
             Assert.Null(heli.CurrentHeli);
             Assert.True(copter == null);
+        }
+
+        class PathReceiver : IPathfinderEvent
+        {
+            public CharBase runner;
+            public List<InputState.DRAG_DIRECTION> got = new List<InputState.DRAG_DIRECTION>();
+            public CharBase GetCharBase() => runner;
+            public void OnPathfindComplete(Pathfinder pf) => got.Add(pf.NextDirection());
+        }
+
+        [Fact]
+        public void PathfinderReportsOnceWithTheFinishedPathAfterARemakeOrWithNoStartCell()
+        {
+            Play.ToMenu();
+            PathReceiver r = new PathReceiver { runner = Singleton<GameMain>.Instance.CurrentCharBase };
+            Pathfinder pf = new GameObject("pf").AddComponent<Pathfinder>();
+            pf.CurPathMode = Pathfinder.PathMode.HOMELESS_COMEBACK;
+            r.runner.transform.position = new Vector3(-3 * 39f, 0f, 0f);
+            StandIn.Frame();
+
+            // A remake in the first frame hits the block map build, one in the eighth the search.
+            foreach (int remakeAt in new[] { 0, 7 })
+            {
+                r.got.Clear();
+                Assert.True(pf.MakePath(r, false));
+                for (int i = 0; i < 30; i++)
+                {
+                    StandIn.Frame();
+                    if (i == remakeAt) pf.RemakePath();
+                }
+                Assert.Equal(new[] { InputState.DRAG_DIRECTION.RIGHT }, r.got);
+            }
+
+            // Outside the window the runaway modes have no start cell and report no path.
+            r.runner.transform.position = new Vector3(10 * 39f, 0f, 0f);
+            foreach (Pathfinder.PathMode mode in new[] { Pathfinder.PathMode.HOMELESS_RUNAWAY_FROM_GANG, Pathfinder.PathMode.HOMELESS_RUNAWAY_FROM_GANG_REVERSE })
+            {
+                r.got.Clear();
+                pf.CurPathMode = mode;
+                Assert.True(pf.MakePath(r, false));
+                Play.Wait(0.5f);
+                Assert.Equal(new[] { InputState.DRAG_DIRECTION.NONE }, r.got);
+            }
+        }
+
+        [Fact]
+        public void HomelessJumpAIThiefKeepsEscapingAfterItLands()
+        {
+            Play.ToMenu();
+            GameObject go = (GameObject)Object.Instantiate(Resources.Load("Map/Prefabs/Object/Hobo03"));
+            go.tag = "Thief";
+            go.GetComponent<HeadLook>().targetObj = Singleton<GameMain>.Instance.CurrentCharacter.transform;
+            go.transform.position = new Vector3(0f, 0f, 5 * 39f);
+            HomelessJumpAI ai = go.GetComponent<HomelessJumpAI>();
+            StandIn.Frame();
+            Singleton<Talmeria.Up.Event>.Instance.NotifyObservers(GameMain.EventList.TAKE_PLAYERS_PIZZA, new object[] { ai });
+            Play.Wait(4f);
+            Assert.True(go.transform.position.z > 7 * 39f);
+            Assert.Equal("ESCAPE", typeof(HomelessJumpAI).GetField("curState_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai).ToString());
         }
 
         static SoundHorn Horn(SoundHorn.HornType type, Vector3 pos)
