@@ -1070,9 +1070,9 @@ namespace Talmeria.Pizza
                     }
                     else if (a > 0)
                     {
-                        c.r = (c.r * (1 - a) + c2.r * a) * 0.5f;
-                        c.g = (c.g * (1 - a) + c2.g * a) * 0.5f;
-                        c.b = (c.b * (1 - a) + c2.b * a) * 0.5f;
+                        c.r = c.r * (1 - a) + c2.r * a;
+                        c.g = c.g * (1 - a) + c2.g * a;
+                        c.b = c.b * (1 - a) + c2.b * a;
                     }
                     
 

@@ -114,7 +114,7 @@ namespace Talmeria.Pizza {
             Singleton<UIRoot>.Instance.AddChild( btBatteryFree, 101 );
 
             btBatterySave = new UIButton();
-            btBatterySave.Create( "UI/bettery_off_01", "UI/bettery_off_01" );
+            btBatterySave.Create( "UI/bettery_off_01", "UI/bettery_off_02" );
             btBatterySave.SetScale( opScale );
             Singleton<UIRoot>.Instance.AddChild( btBatterySave, 101 );
 

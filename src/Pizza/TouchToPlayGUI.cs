@@ -97,10 +97,10 @@ namespace Talmeria.Pizza
 				}
 			}
 
-			// Any Escape press or left-click release ends the overlay even when bShow is false;
-			// callback must have been set first or Invoke throws on null.
-			if(Input.GetKeyDown(KeyCode.Escape) ||
-			   Input.GetMouseButtonUp (0))
+			// While shown, an Escape press or left-click release ends the overlay; callback must
+			// have been set first or Invoke throws on null.
+			if(bShow && (Input.GetKeyDown(KeyCode.Escape) ||
+			   Input.GetMouseButtonUp (0)))
 			{
 				callback.Invoke();
 				callback = null;

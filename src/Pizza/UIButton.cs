@@ -345,9 +345,9 @@ namespace Talmeria.Pizza
 			if (!IsShow()) return;
 			
 			Color old = GUI.color;
-			// The fade alpha is applied only once fade-in has finished or during fade-out, and
-			// disabled buttons are drawn at half brightness.
-			if (fadeState == Fader.FadeState.FADE_STATE_NOTHING
+			// The fade alpha is applied only while fading in or out, and disabled buttons are drawn
+			// at half brightness.
+			if (fadeState == Fader.FadeState.FADE_STATE_FADEIN
 				|| fadeState == Fader.FadeState.FADE_STATE_FADEOUT ){
 				if (IsEnabled()) GUI.color = new Color(old.r, old.g, old.b, fadeAlpha);
 				else GUI.color = new Color(old.r * 0.5f, old.g * 0.5f, old.b * 0.5f, fadeAlpha);

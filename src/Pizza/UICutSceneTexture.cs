@@ -120,6 +120,7 @@ namespace Talmeria.Pizza
 		public virtual void SlideHide() {
 			CurState = State.SLIDE_HIDE;
 			curSlidePos.Set(rc.x, rc.y);
+			slideTime = Time.time;
 		}
 		/// <summary>
 		/// Starts one width off the left edge; the one-second pause is counted from this call.
@@ -222,9 +223,9 @@ namespace Talmeria.Pizza
 			if (!IsShow()) return;
 			
 			Color old = GUI.color;
-			if (fadeState == Fader.FadeState.FADE_STATE_NOTHING
+			if (fadeState == Fader.FadeState.FADE_STATE_FADEIN
 				|| fadeState == Fader.FadeState.FADE_STATE_FADEOUT ){
-				// Fade alpha only applies once fade-in has finished or during fade-out.
+				// Fade alpha only applies while fading in or out.
 				GUI.color = new Color(old.r, old.g, old.b, fadeAlpha);
 			}
 			switch (curState) {

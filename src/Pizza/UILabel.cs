@@ -188,9 +188,9 @@ namespace Talmeria.Pizza
 			
 			Color old = GUI.color;
 
-			if (fadeState == Fader.FadeState.FADE_STATE_NOTHING
+			if (fadeState == Fader.FadeState.FADE_STATE_FADEIN
 				|| fadeState == Fader.FadeState.FADE_STATE_FADEOUT ){
-				// The alpha only applies after fade-in has ended or while fading out.
+				// The alpha only applies while fading in or out.
 				GUI.color = new Color(old.r, old.g, old.b, fadeAlpha);
 			}
 

@@ -264,10 +264,10 @@ namespace Talmeria.Pizza
         {
             if (!IsShow()) return;
 
-            // Alpha is applied only in NOTHING or FADEOUT. The previous GUI colour is restored
+            // Alpha is applied only in FADEIN or FADEOUT. The previous GUI colour is restored
             // after drawing so other widgets are not tinted.
             Color oldColor = UnityEngine.GUI.color;
-            if (fadeState == Fader.FadeState.FADE_STATE_NOTHING || fadeState == Fader.FadeState.FADE_STATE_FADEOUT)
+            if (fadeState == Fader.FadeState.FADE_STATE_FADEIN || fadeState == Fader.FadeState.FADE_STATE_FADEOUT)
             {
                 UnityEngine.GUI.color = new Color(oldColor.r, oldColor.g, oldColor.b, fadeAlpha);
             }

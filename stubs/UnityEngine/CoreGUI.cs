@@ -27,7 +27,7 @@ namespace UnityEngine
         {
             if (StandIn.drawing != null)
             {
-                StandIn.drawing.Add(new StandIn.Drawn { Kind = kind, rect = rect, text = text, texture = image == null ? null : image.name });
+                StandIn.drawing.Add(new StandIn.Drawn { Kind = kind, rect = rect, text = text, texture = image == null ? null : image.name, alpha = color.a });
             }
         }
 

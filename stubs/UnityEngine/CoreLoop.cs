@@ -17,6 +17,7 @@ namespace UnityEngine
             public Rect rect;
             public string text;
             public string texture;
+            public float alpha;     // GUI.color.a at the call
         }
 
         internal class Invocation

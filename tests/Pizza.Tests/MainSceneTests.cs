@@ -136,6 +136,32 @@ namespace Pizza.Tests
             Assert.True(GameMain.Instance.IsGamePlay);
         }
 
+        [Fact]
+        public void WidgetsNeverFadedDrawOpaqueAndFadeInsRiseGradually()
+        {
+            Menu(hoursSinceGift: 1);
+            GameMain.Instance.ShowCutSceneCatchHim();
+            Play.Wait(0.1f);
+            Assert.Equal(1f, Alpha("play_01"));
+            Assert.Equal(1f, Alpha("gold"));
+            Assert.Equal(1f, Alpha("cutscene-catch-EN"));
+
+            Play.Tap(Play.Find("option_01"));
+            Assert.InRange(Alpha("back_01"), 0.1f, 0.9f);
+            Assert.InRange(Alpha("LANGUAGE"), 0.1f, 0.9f);
+            Play.Wait(0.5f);
+            Assert.Equal(1f, Alpha("back_01"));
+            Assert.Equal(1f, Alpha("LANGUAGE"));
+        }
+
+        [Fact]
+        public void HiddenTouchToPlayLeavesAClickAlone()
+        {
+            Menu(hoursSinceGift: 1);
+            StandIn.PointerUp(new Vector2(270, 600));
+            Assert.False(TouchToPlayGUI.Instance.UpdateGUI(false));
+        }
+
         /// <summary>Makes a save past the tutorial (best 11, the daily gift taken that many hours ago) and starts on it.</summary>
         private static string Menu(double hoursSinceGift, float wait = 5f)
         {
@@ -160,6 +186,9 @@ namespace Pizza.Tests
 
         private static string BgmFor(PostEffect.EffectType t) =>
             t == PostEffect.EffectType.RAIN ? "raindrop" : t == PostEffect.EffectType.SUNSET ? "sunset" : "Clearsky";
+
+        private static float Alpha(string textOrTexture) =>
+            StandIn.LastGUI.Last(x => x.text == textOrTexture || x.texture == textOrTexture).alpha;
 
         private static bool PlayButtonGrows()
         {
