@@ -488,9 +488,8 @@ namespace Talmeria.Pizza
 		{
 			if (myChars != null)
 			{
-				// Uses the enum value as the list index, but the four package entries shift the
-				// list. For example, CUTERACCOON (0) marks the PACKAGE01 entry.
-				int index = (int)CurChar;
+				// The per-type entry, past the four package entries.
+				int index = GetCharIndex(CurChar);
 				int	count = 0;
 				myChars[index].isPlayed = true;
 				Debug.Log("=====> Play : " + index);

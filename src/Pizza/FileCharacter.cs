@@ -1,5 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
 
 using Talmeria.Up;
 
@@ -229,15 +231,16 @@ namespace Talmeria.Pizza
                     }
 
 				    // ver is set only in memory after loading or writing, so it reaches disk only
-				    // on the next Save.
-				    m_data.ver = float.Parse(AndroidVersionCheck.GetAppVersionName());
+				    // on the next Save. Only the leading major.minor part of the version name is
+				    // kept ("1.2.3" gives 1.2), read the same whatever the device locale.
+				    m_data.ver = float.Parse(Regex.Match(AndroidVersionCheck.GetAppVersionName(), @"^\d+(\.\d+)?").Value, CultureInfo.InvariantCulture);
                 }
                 catch (System.Exception e)
                 {
                     Debug.LogError(e);
                     Init();
                     Save();
-				    m_data.ver = float.Parse(AndroidVersionCheck.GetAppVersionName());
+				    m_data.ver = float.Parse(Regex.Match(AndroidVersionCheck.GetAppVersionName(), @"^\d+(\.\d+)?").Value, CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -252,6 +255,7 @@ namespace Talmeria.Pizza
 
             m_data.listCharacters.Clear();
             m_data.listPurchased.Clear();
+            m_data.listNewChar.Clear();
             TableCharacter.Instance.Load(FontManager.Instance.CurrentLanguage.ToString());
 
             foreach (KeyValuePair<string, TableCharacter.Data> row in TableCharacter.Instance.m_DicData)

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Talmeria.Up; 
 using System;
+using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace Talmeria.Pizza
 {
@@ -142,9 +144,10 @@ namespace Talmeria.Pizza
                         Init();
                         Save();
                     }
-                    // Set on every load and only stored on the next Save; float.Parse throws if
-                    // the version name is not a plain number such as "1.2".
-                    m_data.ver = float.Parse(AndroidVersionCheck.GetAppVersionName());
+                    // Set on every load and only stored on the next Save; only the leading
+                    // major.minor part of the version name is kept ("1.2.3" gives 1.2), read the
+                    // same whatever the device locale.
+                    m_data.ver = float.Parse(Regex.Match(AndroidVersionCheck.GetAppVersionName(), @"^\d+(\.\d+)?").Value, CultureInfo.InvariantCulture);
                     // Older saves without this field read as 0; start the free gift timer from now
                     // instead.
                     if(lastFreeGiftTime < 1)
@@ -152,7 +155,7 @@ namespace Talmeria.Pizza
                         lastFreeGiftTime = System.DateTime.Now.Ticks;
                     }
                 }
-                catch (UnityException e)
+                catch (Exception e)
                 {
                     Debug.LogError(e);
                     Init();

@@ -306,7 +306,7 @@ namespace Talmeria.Pizza
             stNormalText.fontSize = (int)(30f * Singleton<UIRoot>.Instance.Scale);
             stButtonText.fontSize = (int)(30f * Singleton<UIRoot>.Instance.Scale);
             stOnButtonText.fontSize = (int)(36f * Singleton<UIRoot>.Instance.Scale);
-            stCharNameText.fontSize = (int)(36f * Singleton<UIRoot>.Instance.Scale);
+            stCharNameText.fontSize = (int)(48f * Singleton<UIRoot>.Instance.Scale);
             stNpcTalk.fontSize = (int)(40f * Singleton<UIRoot>.Instance.Scale);
             stGold.fontSize = (int)(44f * Singleton<UIRoot>.Instance.Scale);
             stScore.fontSize = (int)(44f * Singleton<UIRoot>.Instance.Scale);

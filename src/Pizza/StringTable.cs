@@ -512,7 +512,7 @@ namespace Talmeria.Pizza
                         case StringKey.REWARD_GACHA: return "GAGNER UN PRIX";
                         case StringKey.REWARD_MARK: return "NOUS ÉVALUER";
                         case StringKey.REWARD_TIME_GIFT: return "CADEAU GRATUIT";
-                        case StringKey.REWARD_TIME_ALARM: return "CADEAU GRATUIT DANS";
+                        case StringKey.REWARD_TIME_ALARM: return "CADEAU GRATUIT DANS ";
                         case StringKey.REWARD_LIKE_US: return "FACEBOOK";
 
                         case StringKey.HOW_TO_PLAY: return "COMMENT JOUER";
@@ -567,7 +567,7 @@ namespace Talmeria.Pizza
                         case StringKey.REWARD_GACHA: return "BİR ÖDÜL KAZAN";
                         case StringKey.REWARD_MARK: return "BİZİ DEĞERLENDİRİN";
                         case StringKey.REWARD_TIME_GIFT: return "HEDİYE";
-                        case StringKey.REWARD_TIME_ALARM: return "HEDİYELER ŞURADA";
+                        case StringKey.REWARD_TIME_ALARM: return "HEDİYELER ŞURADA ";
                         case StringKey.REWARD_LIKE_US: return "FACEBOOK";
 
                         case StringKey.HOW_TO_PLAY: return "NASIL OYNANIR";

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Talmeria.Up;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 namespace Talmeria.Pizza
@@ -44,7 +45,7 @@ namespace Talmeria.Pizza
 		/** 저장된 테이블의 데이터를 꺼낸다. */
 		public float GetFloat(string key, int index)
 		{			
-            return float.Parse(GetData(key, index));
+            return float.Parse(GetData(key, index), CultureInfo.InvariantCulture);
         }
 		
 		/** 저장된 테이블 Row 개수 */

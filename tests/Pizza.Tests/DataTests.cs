@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -39,7 +40,7 @@ namespace Pizza.Tests
         }
 
         [Fact]
-        public void ASaveFromAnotherDeviceOrWithABadHashStartsAfresh()
+        public void ASaveFromAnotherDeviceOrWithABadHashOrCutShortStartsAfresh()
         {
             string device = SystemInfo.deviceUniqueIdentifier;
             string folder = Play.ToMenu();
@@ -65,9 +66,52 @@ namespace Pizza.Tests
             string text = File.ReadAllText(path);
             File.WriteAllText(path, (text[0] == '0' ? "1" : "0") + text.Substring(1));
             Assert.Equal("none", UtilFile.ReadStringFromSaveFile("Character.sav", "none"));
+            string option = Path.Combine(folder, "files", "Option.sav");
+            File.WriteAllText(option, File.ReadAllText(option).Substring(0, 30));
             Play.ToMenu(folder);
             Assert.Equal(100, Singleton<GameMain>.Instance.Gold);
             Assert.Equal(100, ReadCharacterSave().gold);
+            Assert.Equal(SystemInfo.deviceUniqueIdentifier, (string)ReadOptionSave(folder)["deviceID"]);
+        }
+
+        [Fact]
+        public void AThreePartVersionOrACommaDecimalLocaleKeepsBothSavesAndReadsTableFloats()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            string version = AndroidJavaObject.PackageVersionName;
+            try
+            {
+                foreach (var (name, locale, ver) in new[] { ("1.2.3", "en-US", 1.2f), ("1.0", "fr-FR", 1.0f) })
+                {
+                    string folder = Play.ToMenu();
+                    Singleton<GameMain>.Instance.Gold = 157;
+                    Sound.Instance.Mute = true;
+                    Singleton<GameMain>.Instance.SaveToFile();
+                    AndroidJavaObject.PackageVersionName = name;
+                    VersionCache.Clear();
+                    CultureInfo.CurrentCulture = new CultureInfo(locale);
+                    Play.ToMenu(folder);
+                    Assert.Equal(157, Singleton<GameMain>.Instance.Gold);
+                    Assert.True(FileOption.Instance.isMute);
+                    Singleton<GameMain>.Instance.SaveToFile();
+                    Assert.Equal(ver, ReadCharacterSave().ver);
+                    Assert.Equal(ver, (float)ReadOptionSave(folder)["ver"]);
+                }
+                TableLoader.Instance.LoadTable(TableBytes(2, 2, "\t\tSPEED\t\t1.5"));
+                Assert.Equal(1.5f, TableLoader.Instance.GetFloat("SPEED", 0));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                AndroidJavaObject.PackageVersionName = version;
+                VersionCache.Clear();
+            }
+        }
+
+        /// <summary>Drops the version name AndroidVersionCheck keeps for the process.</summary>
+        private class VersionCache : AndroidVersionCheck
+        {
+            public static void Clear() => verName = null;
         }
 
         [Fact]
@@ -155,6 +199,10 @@ namespace Pizza.Tests
             Assert.Equal(1, notified);
             Assert.Equal("KoreanATR", style.font.name);
             Assert.Equal(40, style.fontSize);
+            GUIStyle name = FontManager.Instance.GetStyle(FontManager.Styles.CHAR_NAME_TEXT);
+            int size = name.fontSize;
+            FontManager.Instance.ReScale();
+            Assert.Equal(size, name.fontSize);
 
             FontManager.Instance.CurrentLanguage = FontManager.Language.FRENCH;
             Assert.Equal(2, notified);
