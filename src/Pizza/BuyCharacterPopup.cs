@@ -112,8 +112,8 @@ namespace Talmeria.Pizza
 
         public void SetShow(bool b)
         {
-            // Repeated calls with the same state do nothing. A second ShowCharacter while visible
-            // only updates the index, timer and flag, and rebuilds nothing.
+            // Repeated calls with the same state do nothing; ShowCharacter drops a scene still up
+            // before it shows again.
             if (b == isShow) return;
 
             if (b)
@@ -132,6 +132,14 @@ namespace Talmeria.Pizza
 
         public void ShowCharacter(CharManager.CharType char1, bool bLastChance = false)
         {
+            // A popup still up or sliding out drops its model first, so the new character is
+            // built and slides in.
+            if (charCam != null)
+            {
+                ReleaseScene();
+                isShow = false;
+            }
+
             curCharIndex = Singleton<CharManager>.Instance.GetCharIndex(char1);
 
             // The popup closes by itself three seconds after this call; UpdateGUI checks it each

@@ -306,10 +306,11 @@ namespace Talmeria.Pizza
         /// </summary>
         public void Release()
         {
-            GameMain.Instance.postEffect.SetFilter(oldEffectType);
-
+            // Back or Escape during the opening fade comes before MakeCharSelectScene has saved a
+            // filter, so there is none to restore then.
             if(charCam != null)
             {
+                GameMain.Instance.postEffect.SetFilter(oldEffectType);
                 GameObject.Destroy(charCam.gameObject);
             }
             

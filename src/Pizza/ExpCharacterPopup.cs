@@ -61,6 +61,12 @@ namespace Talmeria.Pizza
 		{
 			Up.Singleton<Up.Event>.Instance.RemoveObserver(GameMain.EventList.BUTTON_CLICKED, OnButtonClicked);
             Up.Singleton<Up.Event>.Instance.RemoveObserver(GameMain.EventList.CHANGE_SCREEN_RATIO, OnChangeScreenRatio);
+			if (charCam != null)
+				ReleaseScene();
+			if (txRender != null) {
+				txRender.Release();
+				txRender = null;
+			}
 		}
 		protected void SetButtonPosition ()
 		{
@@ -179,6 +185,9 @@ namespace Talmeria.Pizza
 		public void OnChangeScreenRatio ()
 		{
             Debug.Log("OnChangeScreenRatio");
+			// Hidden, there is no scene to rebuild; the next show builds one for the new orientation.
+			if (charCam == null)
+				return;
 			// The scene is rebuilt so camera and models match the new orientation; the render
 			// texture is freed so CreateCamera makes a fresh one.
 			ReleaseScene();
@@ -319,7 +328,7 @@ namespace Talmeria.Pizza
 		}
 		protected void CreateCamera ()
 		{
-			// Made once and reused; OnChangeScreenRatio frees it so a new one can be made.
+			// Made once and reused; OnChangeScreenRatio and OnDettach free it so a new one can be made.
 			if (txRender == null)
 				txRender = new RenderTexture(1024, 1024, 16, RenderTextureFormat.ARGB32);
 			

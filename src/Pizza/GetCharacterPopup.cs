@@ -249,6 +249,9 @@ namespace Talmeria.Pizza
 			GameObject.Destroy(randomBoxChar);
 			randomBoxChar	= null;
 
+			GameObject.Destroy(reqruitBack);
+			reqruitBack	= null;
+
 			myChars	= null;
 		}
 

@@ -123,7 +123,7 @@ namespace Talmeria.Pizza {
 			btGetGift = new UIButton();
 			btGetGift.Create("UI/get_gift_01", "UI/get_gift_02");
 			Singleton<UIRoot>.Instance.AddChild(btGetGift, 101);
-			btBlank.SetShow(false);
+			btGetGift.SetShow(false);
 
 
 			btMovieChance = new UIButton();
@@ -406,9 +406,12 @@ namespace Talmeria.Pizza {
 			Singleton<Talmeria.Up.Camera>.Instance.Main.enabled = true;
 			
 			Singleton<GameMain>.Instance.mainGUI.SetShow(true);
-			Singleton<GameMain>.Instance.postEffect.SetFilter(oldEffectType);
-			
-			Object.Destroy(charCam.gameObject);
+			// Back or Escape during the opening fade comes before MakeCharSelectScene, so no filter
+			// was saved and no scene exists yet.
+			if (charCam != null) {
+				Singleton<GameMain>.Instance.postEffect.SetFilter(oldEffectType);
+				Object.Destroy(charCam.gameObject);
+			}
 			charCam = null;
 			Object.Destroy(questionMark);
 			questionMark = null;
@@ -419,7 +422,7 @@ namespace Talmeria.Pizza {
 			
 			// Frees every character object GetCharInfo handed out, and clears myChars so the next
 			// fade-in builds the scene again.
-			for (int i = 0; i < myChars.Count; i++) {
+			for (int i = 0; myChars != null && i < myChars.Count; i++) {
 				Object.Destroy(myChars[i].go);
 				myChars[i].go = null;
 			}
@@ -467,9 +470,9 @@ namespace Talmeria.Pizza {
 						StartCoroutine(PlayRandomBox());
 					}					
 				}
-			} else if (bt == btGetGift) {
-				// Hiding the button first blocks a second tap, since this branch has no
-				// isPlayRandomBox check.
+			} else if (bt == btGetGift && myChars != null) {
+				// A tap during the opening fade, before the scene exists, is ignored. Hiding the
+				// button first blocks a second tap, since this branch has no isPlayRandomBox check.
 				btGetGift.SetShow(false);
 				StartCoroutine(PlayRandomBox());
 			} else if (bt == btMovieChance) {

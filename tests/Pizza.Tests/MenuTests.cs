@@ -81,6 +81,59 @@ namespace Pizza.Tests
         }
 
         [Fact]
+        public void BackOrGetGiftDuringTheOpeningFadesKeepsTheFilterAndThrowsNothing()
+        {
+            Play.ToMenu();
+            GameMain.Instance.postEffect.SetFilter(PostEffect.EffectType.RAIN);
+            Play.Tap(Play.Find("recruit_01"));
+            Play.Key(KeyCode.Escape);
+            Play.Wait(2f);
+            Assert.Equal(PostEffect.EffectType.RAIN, GameMain.Instance.postEffect.GetCurFilter());
+
+            Play.Tap(Play.Find("recruit_01"));
+            Play.Wait(2f);
+            Play.Tap(Play.Find("random_ch_01"));
+            Assert.False(Play.Shows("get_gift_01"));
+            Play.Key(KeyCode.Escape);
+            Play.Wait(2f);
+            Assert.Equal(PostEffect.EffectType.RAIN, GameMain.Instance.postEffect.GetCurFilter());
+            Assert.True(Play.Shows("recruit_01"));
+
+            MainGUI.Instance.ShowRandomBoxPopup();
+            Play.Wait(1.5f);
+            Play.Tap(Play.Find("back_01"));
+            Play.Wait(1.5f);
+            MainGUI.Instance.ShowRandomBoxPopup(RandomBoxGUI.RandomBoxMode.FREE_COMMON);
+            Play.Wait(0.4f);
+            Play.Tap(Play.Find("get_gift_01"));
+            Play.Wait(1f);
+            Assert.DoesNotContain(StandIn.TakeLog(), l => l.StartsWith("Exception"));
+            Assert.True(Play.Shows("get_gift_01"));
+        }
+
+        [Fact]
+        public void PreviewPopupsShowANewCharacterInPlaceOfTheOldAndSkipAFlipWhileHidden()
+        {
+            Play.ToMenu();
+            int previews = Object.FindObjectsOfType<RotateTransform>().Length;
+            MainGUI.Instance.ShowBuyCharacter(CharManager.CharType.WAITRESS, false);
+            Play.Wait(0.5f);
+            MainGUI.Instance.popupBuyCharacter.ShowCharacter(CharManager.CharType.BIKER);
+            Play.Wait(4f);
+            Assert.False(MainGUI.Instance.popupBuyCharacter.IsShow());
+            Assert.Equal(previews, Object.FindObjectsOfType<RotateTransform>().Length);
+
+            MainGUI.Instance.ShowExpCharacter(CharManager.CharType.WAITRESS, CharManager.CharType.BIKER, CharManager.CharType.CLOWN);
+            Play.Wait(0.5f);
+            MainGUI.Instance.popupExpCharacter.SetShow(false);
+            Play.Wait(0.5f);
+            StandIn.SetScreen(960, 540);
+            Play.Wait(0.5f);
+            Assert.DoesNotContain(StandIn.TakeLog(), l => l.StartsWith("Exception"));
+            Assert.Equal(previews, Object.FindObjectsOfType<RotateTransform>().Length);
+        }
+
+        [Fact]
         public void OptionsAreSavedToOptionSavAndReadBackAtTheNextStart()
         {
             string folder = Play.ToMenu();
