@@ -287,9 +287,9 @@ namespace Pizza.Tests
             Assert.Equal(2, bystanders.Count);
             Assert.All(bystanders, b => Assert.Equal(5000f, b.transform.position.z));
 
-            // Rolls made within one second differ.
+            // Rolls made within one second differ (a forest roll is a tree 70 times in 74, so 200 rolls).
             Assert.True(Enumerable.Range(0, 10).Select(_ => ObstacleFactory.CreateRandomHomeless().name).Distinct().Count() > 1);
-            Assert.True(Enumerable.Range(0, 40).Select(_ => ObstacleFactory.CreateObstacleOnForest()?.GetComponent<ObstacleType>().myType).Distinct().Count() > 1);
+            Assert.True(Enumerable.Range(0, 200).Select(_ => ObstacleFactory.CreateObstacleOnForest()?.GetComponent<ObstacleType>().myType).Distinct().Count() > 1);
 
             var released = new ObstacleInfo();
             released.Release();
