@@ -38,35 +38,35 @@ namespace Talmeria.Pizza
 				return;
 			
 			Vector3 curPosition = this.transform.position;
-			float val = 0;
+			float distance = 0;
 			if(isDown) {
-				val = Mathf.Lerp(0, maxDistance, accTime/dampTime);
+				distance = Mathf.Lerp(0, maxDistance, accTime/dampTime);
 				
-				// Lerp clamps t at 1, so val reaches maxDistance exactly once accTime passes
+				// Lerp clamps t at 1, so distance reaches maxDistance exactly once accTime passes
 				// dampTime.
-				if( Util.Same(val, maxDistance) ) {
+				if( Util.Same(distance, maxDistance) ) {
 					isDown = false;
 					accTime = 0f;
 				}
 			} else {
-				val = Mathf.Lerp(maxDistance, 0, accTime/dampTime);
+				distance = Mathf.Lerp(maxDistance, 0, accTime/dampTime);
 				
-				if( Util.Same(val, 0) ) {
+				if( Util.Same(distance, 0) ) {
 					isShock = false;
 				}
 			}
 			
 			switch(selectVector) {
 			case SelectVector.X:
-				// The selected world axis is set to val itself, not offset from the start
+				// The selected world axis is set to distance itself, not offset from the start
 				// position.
-				curPosition.x = val;
+				curPosition.x = distance;
 				break;
 			case SelectVector.Y:
-				curPosition.y = val;
+				curPosition.y = distance;
 				break;
 			case SelectVector.Z:
-				curPosition.z = val;
+				curPosition.z = distance;
 				break;
 			}
 			this.transform.position = curPosition;
