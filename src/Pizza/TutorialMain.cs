@@ -42,9 +42,9 @@ namespace Talmeria.Pizza
         private void StartTutorial()
         {
             tutorialGUI.ShowTutorial();
-            // check stops Update from treating the not-yet-shown GUI as finished and leaving
+            // isStarted stops Update from treating the not-yet-shown GUI as finished and leaving
             // early.
-            check = true;
+            isStarted = true;
         }
 
         private void ReleaseIntroScene()
@@ -55,7 +55,7 @@ namespace Talmeria.Pizza
             Destroy(gameObject);
         }
 
-        private bool  check = false;
+        private bool  isStarted = false;
 	    void Update () 
         {
             // 타이틀 화면의 GUI  객체가 keepGameObj 에 들어있기 때문에
@@ -65,9 +65,9 @@ namespace Talmeria.Pizza
                 Destroy(gameObject);
             }
 
-            // When tutorialGUI is null the left-hand test is skipped only if check is false; after
-            // this object is destroyed the frame still runs, so this relies on check order.
-            if ( ( check && !tutorialGUI.IsShow() )
+            // When tutorialGUI is null the left-hand test is skipped only if isStarted is false; after
+            // this object is destroyed the frame still runs, so this relies on the order of the tests.
+            if ( ( isStarted && !tutorialGUI.IsShow() )
                   || Input.GetKeyDown(KeyCode.Escape) )
             {
                 // Removes the GUI and destroys this object, which would stop its coroutines, so
