@@ -18,8 +18,7 @@ namespace Talmeria.Up
             if (verName == null)
             {
                 AndroidJavaObject info = GetPackageInfo();
-                string vname = info.Get<string>("versionName");
-                verName = vname;
+                verName = info.Get<string>("versionName");
             }
 
             return verName;
@@ -31,8 +30,7 @@ namespace Talmeria.Up
         public static int GetAppVersionCode()
         {
             AndroidJavaObject info = GetPackageInfo();
-            int vcode = info.Get<int>("versionCode");
-            return vcode;
+            return info.Get<int>("versionCode");
         }
 
         public static AndroidJavaObject GetPackageInfo()
@@ -41,8 +39,7 @@ namespace Talmeria.Up
             AndroidJavaObject context = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity").Call<AndroidJavaObject>("getApplicationContext");
             AndroidJavaObject packageManager = context.Call<AndroidJavaObject>("getPackageManager");
             // Flags 0 asks for the basic package info only.
-            AndroidJavaObject packageInfo = packageManager.Call<AndroidJavaObject>("getPackageInfo", new object[] { context.Call<string>("getPackageName"), 0 });
-            return packageInfo;
+            return packageManager.Call<AndroidJavaObject>("getPackageInfo", new object[] { context.Call<string>("getPackageName"), 0 });
         }
     }
 }
