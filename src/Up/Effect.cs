@@ -169,7 +169,7 @@ namespace Talmeria.Up
         IEnumerator _DestoryEffectColorOff(float s, GameObject obj)
         {
             float startTime = Time.time;
-            ParticleSystem[] pss = (obj as GameObject).GetComponentsInChildren<ParticleSystem>();
+            ParticleSystem[] pss = obj.GetComponentsInChildren<ParticleSystem>();
             while (startTime + s > Time.time)
             {
                 foreach (ParticleSystem ps in pss)
