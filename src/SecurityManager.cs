@@ -102,8 +102,7 @@ class SecurityManager
             xBuff = ms.ToArray();
         }
 
-        String Output = Convert.ToBase64String(xBuff);
-        return Output;
+        return Convert.ToBase64String(xBuff);
     }
 
     public string AES_decrypt(string Input)
@@ -123,8 +122,7 @@ class SecurityManager
             xBuff = ms.ToArray();
         }
 
-        String Output = Encoding.UTF8.GetString(xBuff);
-        return Output;
+        return Encoding.UTF8.GetString(xBuff);
     }
 
     public string EncryptString(string str)
