@@ -49,7 +49,7 @@ namespace Talmeria.Pizza
         /// Set to true at the end of LoadStyles. Until then no font, size or color has been applied
         /// to any style.
         /// </summary>
-        protected bool isFirstLoad;
+        protected bool isLoaded;
 
         protected GUIStyle stNormalText = new GUIStyle();
 
@@ -102,8 +102,8 @@ namespace Talmeria.Pizza
                 // Awake sets curLang without loading, so the first assignment ever must load even
                 // when the value equals the system language. After that, assigning the same value
                 // does nothing. A first assignment with a new value loads only once, because
-                // LoadStyles above has already set isFirstLoad.
-                if (isFirstLoad)
+                // LoadStyles above has already set isLoaded.
+                if (isLoaded)
                 {
                     return;
                 }
@@ -294,7 +294,7 @@ namespace Talmeria.Pizza
 
             // Marks the styles as loaded. From now on the setter reloads only when the language
             // actually changes.
-            isFirstLoad = true;
+            isLoaded = true;
         }
 
         /// <summary>
