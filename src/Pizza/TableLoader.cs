@@ -94,18 +94,18 @@ namespace Talmeria.Pizza
 				}
 				else
 				{
-                    var tmp = new Dictionary<string, string>();
+                    var row = new Dictionary<string, string>();
 					for (int j = 0; j < colCount - 1; j++)
 					{
 						// Turns the two-character sequence \n in the table text into a real line
 						// break.
-						string temp = texts[startPos].Replace("\\n", "\n");
+						string cell = texts[startPos].Replace("\\n", "\n");
 						// A repeated column name in the header row makes Add throw here.
-						tmp.Add(keyTable[j], temp);
+						row.Add(keyTable[j], cell);
 						startPos++;
 					}
 
-					table.Add(tmp);
+					table.Add(row);
 				}
 			}
 			
