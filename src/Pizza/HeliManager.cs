@@ -32,10 +32,10 @@ namespace Talmeria.Pizza
             Singleton<Event>.Instance.RemoveObserver(GameMain.EventList.REWIND_POSITION, OnRewindPosition);
         }
 
-        public void OnRewindPosition(object[] length)
+        public void OnRewindPosition(object[] rewindLength)
         {
             // The event's first argument carries the rewind distance as a boxed float.
-            float REWIND_DISTANCE = (float)length[0];
+            float REWIND_DISTANCE = (float)rewindLength[0];
 
             if (CurrentHeli != null)
             {
@@ -58,15 +58,15 @@ namespace Talmeria.Pizza
             // rotation reset to zero.
             if (Random.Range(0, 2) == 0)
             {
-                Vector3 ttt = new Vector3(Random.Range(-90.0f, 90.0f), Random.Range(70.0f, 90.0f), Random.Range(-400.0f, -6000.0f));
+                Vector3 offset = new Vector3(Random.Range(-90.0f, 90.0f), Random.Range(70.0f, 90.0f), Random.Range(-400.0f, -6000.0f));
 
-                CurrentHeli.transform.position = Singleton<GameMain>.Instance.CurrentCharacter.transform.position + ttt;
+                CurrentHeli.transform.position = Singleton<GameMain>.Instance.CurrentCharacter.transform.position + offset;
             }
             else
             {
-                Vector3 ttt = new Vector3(Random.Range(-90.0f, 90.0f), Random.Range(70.0f, 90.0f), Random.Range(1400.0f, 7000.0f));
+                Vector3 offset = new Vector3(Random.Range(-90.0f, 90.0f), Random.Range(70.0f, 90.0f), Random.Range(1400.0f, 7000.0f));
 
-                CurrentHeli.transform.position = Singleton<GameMain>.Instance.CurrentCharacter.transform.position + ttt;
+                CurrentHeli.transform.position = Singleton<GameMain>.Instance.CurrentCharacter.transform.position + offset;
                 CurrentHeli.transform.localEulerAngles = new Vector3(0, 0, 0);
 
 
