@@ -152,9 +152,7 @@ namespace Talmeria.Pizza
 		protected bool NextIsRiver()
 		{
 			// Looks one block ahead along +z, the direction the path is built toward.
-			bool isRiver = ( Singleton<MapEngine>.Instance.GetBlockType( new Vector3( transform.position.x, transform.position.y, transform.position.z + Singleton<MapEngine>.Instance.BlockSizeZ ) ) == BlockInfo.BlockType.RIVER );
-
-			return isRiver;
+			return ( Singleton<MapEngine>.Instance.GetBlockType( new Vector3( transform.position.x, transform.position.y, transform.position.z + Singleton<MapEngine>.Instance.BlockSizeZ ) ) == BlockInfo.BlockType.RIVER );
 		}
 
 
@@ -604,7 +602,7 @@ namespace Talmeria.Pizza
 		public override void Event_RewindPosition( object[] rewindLength )
 		{
 			//	check valid
-			if( (HomelessJumpAI)this == null )
+			if( this == null )
 			{
 				return;
 			}

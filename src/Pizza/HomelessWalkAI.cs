@@ -404,9 +404,7 @@ namespace Talmeria.Pizza
 
         protected bool NextIsRiver()
         {
-            bool isRiver = Singleton<MapEngine>.Instance.GetBlockType(new Vector3(transform.position.x, transform.position.y, transform.position.z + Singleton<MapEngine>.Instance.BlockSizeZ)) == BlockInfo.BlockType.RIVER;
-
-            return isRiver;
+            return Singleton<MapEngine>.Instance.GetBlockType(new Vector3(transform.position.x, transform.position.y, transform.position.z + Singleton<MapEngine>.Instance.BlockSizeZ)) == BlockInfo.BlockType.RIVER;
         }
 
         override public void OnDeath(DeathType t)
