@@ -472,9 +472,7 @@ namespace Talmeria.Pizza
                     closeList.Add(selected);
 
                 // 목표를 발견하면 루프를 멈추고 종료
-                bool isGoal = AroundBlockIntoOpenList(selected);
-
-                if (isGoal)
+                if (AroundBlockIntoOpenList(selected))
                     break;
 
                 // Already standing on the goal leaves shortPath empty, so NextDirection returns
