@@ -361,9 +361,9 @@ namespace Talmeria.Pizza
 		/// </summary>
 		protected virtual void EnableEvent()
 		{
-			Singleton< Event >.Instance.RegisterObserver( ( object ) GameMain.EventList.REWIND_POSITION, new Event.EventCallback( Event_RewindPosition ) );
-			Singleton< Event >.Instance.RegisterObserver( ( object ) GameMain.EventList.RESPAWN, new System.Action( Event_Respawn ) );
-			Singleton< Event >.Instance.RegisterObserver( ( object ) GameMain.EventList.GAME_START, new System.Action( Event_GameStart ) );
+			Singleton< Event >.Instance.RegisterObserver( GameMain.EventList.REWIND_POSITION, new Event.EventCallback( Event_RewindPosition ) );
+			Singleton< Event >.Instance.RegisterObserver( GameMain.EventList.RESPAWN, new System.Action( Event_Respawn ) );
+			Singleton< Event >.Instance.RegisterObserver( GameMain.EventList.GAME_START, new System.Action( Event_GameStart ) );
 		}
 
 		/// <summary>
@@ -377,9 +377,9 @@ namespace Talmeria.Pizza
 				return;
 			}
 
-			Singleton< Event >.Instance.RemoveObserver( ( object ) GameMain.EventList.REWIND_POSITION, new Event.EventCallback( Event_RewindPosition ) );
-			Singleton< Event >.Instance.RemoveObserver( ( object ) GameMain.EventList.RESPAWN, new System.Action( Event_Respawn ) );
-			Singleton< Event >.Instance.RemoveObserver( ( object ) GameMain.EventList.GAME_START, new System.Action( Event_GameStart ) );
+			Singleton< Event >.Instance.RemoveObserver( GameMain.EventList.REWIND_POSITION, new Event.EventCallback( Event_RewindPosition ) );
+			Singleton< Event >.Instance.RemoveObserver( GameMain.EventList.RESPAWN, new System.Action( Event_Respawn ) );
+			Singleton< Event >.Instance.RemoveObserver( GameMain.EventList.GAME_START, new System.Action( Event_GameStart ) );
 		}
 
 		/// <summary>
@@ -829,9 +829,7 @@ namespace Talmeria.Pizza
                 return isPlayer;
             }
             {
-                var tag = gameObject.tag;
-
-				if( tag == TagManager.GetTagStr( TagManager.Tag.Character ) ){
+				if( gameObject.tag == TagManager.GetTagStr( TagManager.Tag.Character ) ){
                     isPlayer = true;
                 }
                 else {
@@ -893,7 +891,7 @@ namespace Talmeria.Pizza
 			var hits = Physics.RaycastAll( pos, dir, 0.5f * zSize );
 			if( hits != null || hits.Length > 0 ) {
 				for( int i = 0; i < hits.Length; i++ ) {
-					if( ( hits[ i ].transform as Transform ).tag == TagManager.GetTagStr( checkTag ) ) {
+					if( hits[ i ].transform.tag == TagManager.GetTagStr( checkTag ) ) {
 						target = hits[ i ].transform;
 						break;
 					}
@@ -905,7 +903,7 @@ namespace Talmeria.Pizza
 				hits = Physics.RaycastAll( pos, dir, 0.5f * zSize );
 				if( hits != null || hits.Length > 0 ) {
 					for( int i = 0; i < hits.Length; i++ ) {
-						if( ( hits[ i ].transform as Transform ).tag == TagManager.GetTagStr( checkTag ) ) {
+						if( hits[ i ].transform.tag == TagManager.GetTagStr( checkTag ) ) {
 							target = hits[ i ].transform;
 							break;
 						}
@@ -935,10 +933,9 @@ namespace Talmeria.Pizza
 				Singleton< MapEngine >.Instance.BlockSizeZ * 0.5f );
 
 			if( isRiverWood ) {
-				Vector3 targetPos = this.transform.position;
 				// This uses the position at the start of the jump. A raft that has drifted past
 				// the playable width turns the next hop into a death.
-				if( Mathf.Abs( targetPos.x ) > Singleton< MapEngine >.Instance.MaxValidBlockX ) {
+				if( Mathf.Abs( this.transform.position.x ) > Singleton< MapEngine >.Instance.MaxValidBlockX ) {
 					jumpQueue[ 0 ].canGo = false; // Death
 				}
 			}
@@ -1078,7 +1075,7 @@ namespace Talmeria.Pizza
 
 
 			if( this.IsPlayer() ) {
-				Singleton< Event >.Instance.NotifyObservers( ( object ) GameMain.EventList.JUMP_END );
+				Singleton< Event >.Instance.NotifyObservers( GameMain.EventList.JUMP_END );
 
 				// Forward progress counts only when a landing is more than 10 units past the
 				// farthest point reached so far. Hopping back and forth on the same rows does not
@@ -1258,7 +1255,7 @@ namespace Talmeria.Pizza
 		IEnumerator Respawn( bool isGiveUp = false )
 		{
 			if( this.IsPlayer() ) {
-				Singleton< Event >.Instance.NotifyObservers( ( object ) GameMain.EventList.CHARACTER_DIE );
+				Singleton< Event >.Instance.NotifyObservers( GameMain.EventList.CHARACTER_DIE );
 
 				yield return new WaitForSeconds( SHUFFLE_SPEED );
 
@@ -1364,7 +1361,7 @@ namespace Talmeria.Pizza
 					}
 				} // if( !isGiveUp )
 
-				Singleton< Event >.Instance.NotifyObservers( ( object ) GameMain.EventList.GAME_OVER );
+				Singleton< Event >.Instance.NotifyObservers( GameMain.EventList.GAME_OVER );
 			} // if
 		} // Respawn
 
@@ -1441,7 +1438,7 @@ namespace Talmeria.Pizza
 					Singleton< GameMain >.Instance.Gold++;
 					this.TalkPizzaDelivery();
 					Singleton< GameMain >.Instance.ShowCutSceneThanks();
-					Singleton< Event >.Instance.NotifyObservers( ( object ) GameMain.EventList.TAKE_PLAYERS_PIZZA, new object[] { this } );
+					Singleton< Event >.Instance.NotifyObservers( GameMain.EventList.TAKE_PLAYERS_PIZZA, new object[] { this } );
 				}
 				// The checkpoint collider is destroyed even when it has no CheckPointType on its
 				// root, so it can only be triggered once.
