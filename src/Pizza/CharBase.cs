@@ -416,7 +416,7 @@ namespace Talmeria.Pizza
 			// the player stays idle another NPC follows every 2.5 seconds plus the adjustment.
 			if( this.IsPlayer() && lastForwardTime + 5f + Singleton<GameMain>.Instance.CurrentCharBase.ability.timeOutAdjust < Time.time ) {
 				Up.Singleton<MapEngine>.Instance.AddTimeOutNPC( 1 );
-				lastForwardTime = Time.time - PIZZA_HEIGHT;
+				lastForwardTime = Time.time - 2.5f;
 			}
 
 			// 이동!!!
@@ -651,9 +651,9 @@ namespace Talmeria.Pizza
 					if( nextAutoClickTime < Time.time ) {
 						this.OnJumpUp();
 						nextAutoClickTime = Time.time + jumpDelayTime;
-						// The delay between repeated jumps while held shrinks by FADE_TIME after
+						// The delay between repeated jumps while held shrinks by 0.05 s after
 						// each jump, down to 0.1 s. A new press resets it to 0.15 s.
-						jumpDelayTime = Mathf.Max( ( jumpDelayTime - FADE_TIME ), 0.1f );
+						jumpDelayTime = Mathf.Max( ( jumpDelayTime - 0.05f ), 0.1f );
 
 						if( ta.dragDir != InputState.DRAG_DIRECTION.NONE ) {
 							lastDir = reverseDir;
@@ -668,7 +668,7 @@ namespace Talmeria.Pizza
 					if( nextAutoClickTime < Time.time ) {
 						this.OnJumpUp();
 						nextAutoClickTime = Time.time + jumpDelayTime;
-						jumpDelayTime = Mathf.Max( ( jumpDelayTime - FADE_TIME ), 0.1f );
+						jumpDelayTime = Mathf.Max( ( jumpDelayTime - 0.05f ), 0.1f );
 
 						if( ta.dragDir != InputState.DRAG_DIRECTION.NONE ) {
 							lastDir = reverseDir;
@@ -1257,7 +1257,7 @@ namespace Talmeria.Pizza
 			if( this.IsPlayer() ) {
 				Singleton< Event >.Instance.NotifyObservers( GameMain.EventList.CHARACTER_DIE );
 
-				yield return new WaitForSeconds( SHUFFLE_SPEED );
+				yield return new WaitForSeconds( 1.5f );
 
 				if( !isGiveUp ) {
 					Singleton< GameMain >.Instance.mainGUI.SetShowScreenShot( true );
@@ -1277,7 +1277,7 @@ namespace Talmeria.Pizza
 						// Characters picked up during the run are granted one at a time. The list
 						// is cleared afterwards, so nothing is granted twice.
 						Singleton< CharManager >.Instance.OnPurchased( getInGameChars[ i ].ToString().ToLower() );
-						Singleton< GameMain >.Instance.mainGUI.ShowGetCharacter( getInGameChars[ i ], PIZZA_HEIGHT );
+						Singleton< GameMain >.Instance.mainGUI.ShowGetCharacter( getInGameChars[ i ], 2.5f );
 						while( Singleton< GameMain >.Instance.mainGUI.popupGetCharacter.IsShow() ) {
 							yield return 0;
 						}
@@ -2312,7 +2312,7 @@ namespace Talmeria.Pizza
 
 		protected PizzaDir pizzaVertDir = PizzaDir.FORWARD;
 		protected PizzaDir pizzaHorizDir;
-		protected float accPizzaTime = SHUFFLE_SPEED;
+		protected float accPizzaTime = 1.5f;
 
 		protected float shuffleBlend;
 		protected float shuffleWeight = 0.0333f;
