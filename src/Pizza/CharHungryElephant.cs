@@ -8,50 +8,50 @@ namespace Talmeria.Pizza
 		protected CharBase myBase;
 		
 		protected new Animation aniPlayer;
-		protected AnimationClip aniSleep;
+		protected AnimationClip aniHungry;
 		
 		protected AudioClip clipHungry;
 		
-		protected float sleepTime;
-		protected bool isSleeping;
+		protected float hungryTime;
+		protected bool isHungry;
 
 		private void Start()
 		{
 			myBase = GetComponent<CharBase>();
 			
 			aniPlayer = GetComponent<Animation>();
-			aniSleep = aniPlayer.GetClip("event");
+			aniHungry = aniPlayer.GetClip("event");
 			clipHungry = Singleton<Resource>.Instance.Load<AudioClip>("SFX/hungry");
 		}
 
 		private void Update()
 		{
 			// A value below 1 marks an unset timer, so it starts counting from the first frame.
-			if (sleepTime < 1) 
+			if (hungryTime < 1) 
 			{
-				sleepTime = Time.time;
-				isSleeping = false;
+				hungryTime = Time.time;
+				isHungry = false;
 			}
 			
 			// Any touch that is not idle resets the idle timer and wakes the elephant.
 			if (Singleton<Talmeria.Up.Touch>.Instance.CurrentState.state != InputState.STATE.IDLE) 
 			{
-				sleepTime = Time.time;
-				isSleeping = false;
+				hungryTime = Time.time;
+				isHungry = false;
 			}
 			
 			// After one idle second the hungry animation and sound play once; pushing the timer 3
 			// seconds ahead keeps the idle check passing without replaying them.
-			if (sleepTime + 1f < Time.time)
+			if (hungryTime + 1f < Time.time)
 			{
-				if (!isSleeping) 
+				if (!isHungry) 
 				{
-					aniPlayer.Play(aniSleep.name);
+					aniPlayer.Play(aniHungry.name);
 					Singleton<Sound>.Instance.PlayOnce(clipHungry);
 				}
 				
-				isSleeping = true;
-				sleepTime = Time.time + 3f;
+				isHungry = true;
+				hungryTime = Time.time + 3f;
 			}
 		}
 	}

@@ -356,8 +356,8 @@ public class CharWalker : CharBase
 		// The current block is checked as well, so a character already standing on a river also
 		// jumps.
 		bool nextJudge = Singleton<MapEngine>.Instance.GetBlockType(new Vector3(transform.position.x, transform.position.y, transform.position.z + blockSize)) == BlockInfo.BlockType.RIVER;
-		bool testJudge = Singleton<MapEngine>.Instance.GetBlockType(new Vector3(transform.position.x, transform.position.y, transform.position.z)) == BlockInfo.BlockType.RIVER;
-		return nextJudge || testJudge;
+		bool curJudge = Singleton<MapEngine>.Instance.GetBlockType(new Vector3(transform.position.x, transform.position.y, transform.position.z)) == BlockInfo.BlockType.RIVER;
+		return nextJudge || curJudge;
 	}
 }
 }
