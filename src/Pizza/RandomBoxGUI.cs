@@ -185,13 +185,11 @@ namespace Talmeria.Pizza {
 				// The gap is a third of the play width. Example: both buttons 300 wide give a gap
 				// of 100 and a total of 700. On a 1000-wide screen play sits at x=150 and the
 				// other button at x=550.
-				int width = btPlay.Width / 3;
+				int gap = btPlay.Width / 3;
 				
-				int total = width * (numButton - 1) + btPlay.Width + btBlank.Width;
+				int total = gap * (numButton - 1) + btPlay.Width + btBlank.Width;
 				
-				int posX = (int)((Screen.width - total) / 2f);
-				
-				int pos = posX;
+				int pos = (int)((Screen.width - total) / 2f);
 				
 				for (int i = 0; i < numButton; i++) {
 					UIButton bt = null;
@@ -204,7 +202,7 @@ namespace Talmeria.Pizza {
 						break;
 					}
 					bt.SetPosition(pos, fromBottom - bt.Height);
-					pos += bt.Width + width;
+					pos += bt.Width + gap;
 				}
 			}
 			
@@ -233,13 +231,11 @@ namespace Talmeria.Pizza {
 				btGetGift.SetRect(btBlank.GetRect());
 			} else if (curButtonMode == ButtonMode.PLAY_RETRY) {
 				const int numButton = 2;
-				int width = btPlay.Width / 3;
+				int gap = btPlay.Width / 3;
 				
-				int total = width * (numButton - 1) + btPlay.Width + btBlank.Width;
+				int total = gap * (numButton - 1) + btPlay.Width + btBlank.Width;
 				
-				int posX = (int)((Screen.width - total) / 2f);
-				
-				int pos = posX;
+				int pos = (int)((Screen.width - total) / 2f);
 				
 				for (int i = 0; i < numButton; i++) {
 					UIButton bt = null;
@@ -252,7 +248,7 @@ namespace Talmeria.Pizza {
 						break;
 					}
 					bt.SetPosition(pos, fromBottom);
-					pos += bt.Width + width;
+					pos += bt.Width + gap;
 				}
 			}
 			
