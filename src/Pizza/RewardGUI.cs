@@ -604,15 +604,15 @@ namespace Talmeria.Pizza
 				if (slide >= 1.0f)
 				{
 					if (isShowContinue)
-						btContinue.PoppingOnce (0.05f / 1f + 1f);
+						btContinue.PoppingOnce (1.05f);
 					if (isShowEarn)
-						btEarn.PoppingOnce (0.05f / 1f + 1f);
+						btEarn.PoppingOnce (1.05f);
 					if (isShowGacha)
-						btGacha.PoppingOnce (0.05f / 1f + 1f);
+						btGacha.PoppingOnce (1.05f);
 					if (isShowTimeGift)
-						btTimeGift.PoppingOnce (0.05f / 1f + 1f);	
+						btTimeGift.PoppingOnce (1.05f);	
 					if (isShowLikeUs)
-						btFacebook.PoppingOnce (0.05f / 1f + 1f);
+						btFacebook.PoppingOnce (1.05f);
 				}
 			}
 
@@ -633,11 +633,11 @@ namespace Talmeria.Pizza
 
 			if (isShowTimeAlarm)
 			{
-				long nowGift = System.DateTime.Now.Ticks;
+				long now = System.DateTime.Now.Ticks;
 				long nextGiftTime = Singleton<FileOption>.Instance.lastFreeGiftTime + FREE_GIFT_TIME;
 				// Ticks are 100 ns, so dividing by 10,000,000 gives whole seconds. Integer
 				// division truncates toward zero, so a remainder under one second reads as 0.
-				long timeUntilGift = (nextGiftTime - nowGift) / 10000000L;
+				long timeUntilGift = (nextGiftTime - now) / 10000000L;
 
 				// Clamp so an overdue gift shows "0s" rather than a negative time.
 				if (timeUntilGift < 0)
@@ -681,11 +681,11 @@ namespace Talmeria.Pizza
 		/// </summary>
 		public bool CanRecvFreeGift()
 		{
-			long nowGift = System.DateTime.Now.Ticks;
+			long now = System.DateTime.Now.Ticks;
 			long nextGiftTime = Singleton<FileOption>.Instance.lastFreeGiftTime + FREE_GIFT_TIME;
 			// Same seconds arithmetic as the countdown in UpdateGUI. The gift becomes available
 			// once fewer than 1 whole second remains, or once the deadline has passed.
-			long timeUntilGift = (nextGiftTime - nowGift) / 10000000L;
+			long timeUntilGift = (nextGiftTime - now) / 10000000L;
 
 			if (timeUntilGift < 1)
 			{
