@@ -134,9 +134,9 @@ namespace Talmeria.Pizza
             if(charCam)
             {
                 if(GameMain.Instance.IsLandscape()){
-                    charCam.transform.position = new Vector3(CharManager.Instance.GetCurCharIndex() * 40.0f, 5020.0f, -245.0f );
+                    charCam.transform.position = new Vector3(CharManager.Instance.GetCurCharIndex() * CHAR_WIDE, 5020.0f, -245.0f );
                 }else{
-                    charCam.transform.position = new Vector3(CharManager.Instance.GetCurCharIndex() * 40.0f, 5020.0f, -320.0f );
+                    charCam.transform.position = new Vector3(CharManager.Instance.GetCurCharIndex() * CHAR_WIDE, 5020.0f, -320.0f );
                 }
             }
         }
@@ -149,8 +149,8 @@ namespace Talmeria.Pizza
         {
             SetButtonScale(0.8f);
 
-            btBack.SetPosition(CHAR_WIDE * UIRoot.Instance.Scale, 30*UIRoot.Instance.Scale);
-            btRandomBox.SetPosition(CHAR_WIDE * UIRoot.Instance.Scale, Screen.height - btRandomBox.Height * 1.5f);
+            btBack.SetPosition(40 * UIRoot.Instance.Scale, 30*UIRoot.Instance.Scale);
+            btRandomBox.SetPosition(40 * UIRoot.Instance.Scale, Screen.height - btRandomBox.Height * 1.5f);
             btPlay.SetPosition(Screen.width * 0.5f - btPlay.Width * 0.5f, Screen.height - btPlay.Height * 1.5f);
             btBlank.SetPosition(Screen.width * 0.5f - btBlank.Width * 0.5f, Screen.height - btBlank.Height * 1.5f);
 
@@ -167,7 +167,7 @@ namespace Talmeria.Pizza
         {
             SetButtonScale(0.9f);
 
-            btBack.SetPosition(CHAR_WIDE * UIRoot.Instance.Scale, 30*UIRoot.Instance.Scale);
+            btBack.SetPosition(40 * UIRoot.Instance.Scale, 30*UIRoot.Instance.Scale);
             btRandomBox.SetPosition(Screen.width * 0.5f - btRandomBox.Width * 0.5f, Screen.height - btRandomBox.Height * 1.2f);
             btPlay.SetPosition(Screen.width * 0.5f - btPlay.Width * 0.5f, Screen.height - btBlank.Height*2.6f);
             btBlank.SetPosition(Screen.width * 0.5f - btBlank.Width * 0.5f, Screen.height - btBlank.Height*2.6f);
@@ -497,10 +497,10 @@ namespace Talmeria.Pizza
             else
             {
                 // Before the scene exists, a full-screen background is drawn at the fade alpha.
-                Color cc = GUI.color;
+                Color oldColor = GUI.color;
                 GUI.color = new Color(1, 1, 1, alpha);
                 GUI.DrawTexture(new Rect(0.0f, 0.0f, Screen.width, Screen.height), bg);
-                GUI.color = cc;
+                GUI.color = oldColor;
             }
         }
 
@@ -534,7 +534,7 @@ namespace Talmeria.Pizza
                 // Slot i covers camera x from 40i - 20 to 40i + 20. For example, x = 55 selects i
                 // = 1 (range 20..60). Only the slot under the camera gets the enlarged scale and
                 // forward offset; every other character keeps its origin scale and z = 0.
-                float left = -20.0f + i * CHAR_WIDE;
+                float left = -CHAR_WIDE_HALF + i * CHAR_WIDE;
                 float right = CHAR_WIDE_HALF + i * CHAR_WIDE;
                 float y = 0.0f;
                 
@@ -643,14 +643,14 @@ namespace Talmeria.Pizza
             }
             else if(s.state == InputState.STATE.DRAG_RELEASE_LEFT)
             {
-                float gap = 35.0f;
+                float flingScale = 35.0f;
                 if(GameMain.Instance.IsLandscape()){
-                    gap = 22.0f;
+                    flingScale = 22.0f;
                 }
                 // Fling speed comes from the release distance. Example: dragDistanceX = 20 in
                 // portrait at ReverseScale 1 gives 20 * 35 = 700, which is below the 950 cap.
                 // Landscape uses the smaller 22 multiplier.
-                float amount = s.dragDistanceX * gap * UIRoot.Instance.ReverseScale;
+                float amount = s.dragDistanceX * flingScale * UIRoot.Instance.ReverseScale;
                 slideSpeed = Mathf.Min(Mathf.Abs(amount), MAX_SLIDE_SPEED);
             }
             else
@@ -689,7 +689,7 @@ namespace Talmeria.Pizza
 
             GameObject go = new GameObject("CharCamera");
             charCam = go.AddComponent<UnityEngine.Camera>();
-            charCam.fieldOfView = CHAR_WIDE;
+            charCam.fieldOfView = 40;
             SetCameraPos();
             
             charCam.transform.eulerAngles = new Vector3(0.0f, 0.0f, 0.0f);
