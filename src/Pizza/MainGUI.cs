@@ -1034,11 +1034,11 @@ namespace Talmeria.Pizza
             {
                 // Each character of the score string is used as an index into the 0-9 glyphs, so
                 // the string must hold digits only.
-                int num = str[i] - '0';
+                int digit = str[i] - '0';
                 // Digits step by 80% of a glyph width, so neighbours overlap slightly. The row
                 // sits 13.5% of the frame height above the bottom.
-                DrawTextureToTextureAlpha(frame2, csNumFont[num],
-                    (int)(rcFrame.width * 0.055f) + (int)(i * csNumFont[num].width * 0.8f),
+                DrawTextureToTextureAlpha(frame2, csNumFont[digit],
+                    (int)(rcFrame.width * 0.055f) + (int)(i * csNumFont[digit].width * 0.8f),
                     (int)(rcFrame.height * 0.135f), 1.0f);
             }            
 
