@@ -206,18 +206,18 @@ namespace Talmeria.Pizza
 		}
 
 		public void OnButtonClicked(object[] param){
-			UIButton obj = (UIButton)param[0];
+			UIButton bt = (UIButton)param[0];
 			
 			Singleton<Talmeria.Up.Sound>.Instance.PlayOnce(clipButton, 1.0f);
 			
 			//click no (restore the time scale from before)
-			if(obj == btNo){
+			if(bt == btNo){
 				Time.timeScale = reforeTimeScale;
 				
 				FadeOut();
 
 				Singleton<PauseMgr>.Instance.isLock = false;
-			}else if(obj == btYes){
+			}else if(bt == btYes){
 				// Yes quits with no further fade or confirmation.
 				Application.Quit();
 			}
