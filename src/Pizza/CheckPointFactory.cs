@@ -10,9 +10,9 @@ namespace Talmeria.Pizza
     #region class CheckPointFactory
     public class CheckPointFactory
     {
-        protected static GameObject prefabNormal = (GameObject)null;
-        protected static GameObject prefabGoldX2 = (GameObject)null;
-        protected static GameObject prefabPizzaX2 = (GameObject)null;
+        protected static GameObject prefabNormal = null;
+        protected static GameObject prefabGoldX2 = null;
+        protected static GameObject prefabPizzaX2 = null;
         private static GameObject[] prefabs = null;
 
         public static void LoadCheckPointPrefabs()
@@ -42,7 +42,7 @@ namespace Talmeria.Pizza
                 // resource loader.
                 prefabs[i] = null;
             }
-            prefabs = (GameObject[])null;
+            prefabs = null;
         }
 
         /// <summary>
@@ -59,19 +59,19 @@ namespace Talmeria.Pizza
                     // Each instance gets the CheckPoint tag and a CheckPointType carrying its kind
                     // so collision handling can tell them apart.
                     ret.tag = TagManager.GetTagStr(TagManager.Tag.CheckPoint);
-                    CheckPointType ct = ret.AddComponent<CheckPointType>() as CheckPointType;
+                    CheckPointType ct = ret.AddComponent<CheckPointType>();
                     ct.myType = CheckPointType.CHECKPOINT_TYPE.NORMAL;
                     break;
                 case CheckPointType.CHECKPOINT_TYPE.GOLD_X2:
                     ret = GameObject.Instantiate<GameObject>(prefabs[(int)CheckPointType.CHECKPOINT_TYPE.GOLD_X2]);
                     ret.tag = TagManager.GetTagStr(TagManager.Tag.CheckPoint);
-                    CheckPointType ct2 = ret.AddComponent<CheckPointType>() as CheckPointType;
+                    CheckPointType ct2 = ret.AddComponent<CheckPointType>();
                     ct2.myType = CheckPointType.CHECKPOINT_TYPE.GOLD_X2;
                     break;
                 case CheckPointType.CHECKPOINT_TYPE.PIZZA_X2:
                     ret = GameObject.Instantiate<GameObject>(prefabs[(int)CheckPointType.CHECKPOINT_TYPE.PIZZA_X2]);
                     ret.tag = TagManager.GetTagStr(TagManager.Tag.CheckPoint);
-                    CheckPointType ct3 = ret.AddComponent<CheckPointType>() as CheckPointType;
+                    CheckPointType ct3 = ret.AddComponent<CheckPointType>();
                     ct3.myType = CheckPointType.CHECKPOINT_TYPE.PIZZA_X2;
                     break;
             }

@@ -537,7 +537,7 @@ namespace Talmeria.Pizza {
 						}
 					}
 
-					GameObject newBlock = UnityEngine.Object.Instantiate(blockPreset[ newBlockElement.prefabID ]) as GameObject;
+					GameObject newBlock = UnityEngine.Object.Instantiate(blockPreset[ newBlockElement.prefabID ]);
 					newBlock.name = blockPreset[newBlockElement.prefabID].name + "_" + BlockElement.GetCreatedBlockCount();
 					newBlock.transform.position = new Vector3(0, 0, curBlockZ);
 					newBlock.transform.parent = this.transform;
@@ -553,7 +553,7 @@ namespace Talmeria.Pizza {
 
 				/// 현재의 블록 아이템을 추가한다.
 				curBlockZ += newBlockElement.depth * BlockSizeZ;
-				blockList.Add((BlockElement)newBlockElement);
+				blockList.Add(newBlockElement);
 			}
 		}
 

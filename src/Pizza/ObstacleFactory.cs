@@ -66,19 +66,19 @@ namespace Talmeria.Pizza
             case ObstacleType.OBSTACLE_TYPE.FIRE_HYDRANT:
 				// Uses slot 0, which is the FIRE_HYDRANT index, but the loader never fills that
 				// slot.
-				go = (GameObject)UnityEngine.Object.Instantiate(prefabs[0]);
+				go = UnityEngine.Object.Instantiate(prefabs[0]);
 				go.tag = TagManager.GetTagStr(TagManager.Tag.Obstacle);
 				ObstacleType otype_fire = go.AddComponent<ObstacleType>();
 				otype_fire.myType = ObstacleType.OBSTACLE_TYPE.FIRE_HYDRANT;
 				break;
 			case ObstacleType.OBSTACLE_TYPE.MANHOLE:
-                go = (GameObject)UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.MANHOLE]);
+                go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.MANHOLE]);
 				go.tag = TagManager.GetTagStr(TagManager.Tag.Manhole);
 				ObstacleType otype_manhole = go.AddComponent<ObstacleType>();
 				otype_manhole.myType = ObstacleType.OBSTACLE_TYPE.MANHOLE;
 				break;
             case ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_1:                
-                go = (GameObject)UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_1]);
+                go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_1]);
                 go.tag = TagManager.GetTagStr(TagManager.Tag.Thief);
                 ObstacleType type1 = go.AddComponent<ObstacleType>();
                 // The walking variants are all stamped as HOMELESS, so ObstacleInfo.CheckHomeless
@@ -91,7 +91,7 @@ namespace Talmeria.Pizza
                 lookWayBgHomeless.targetObj = Singleton<GameMain>.Instance.CurrentCharacter.transform;
 				break;
 			case ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_2:
-                go = (GameObject)UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_2]);
+                go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_2]);
                 go.tag = TagManager.GetTagStr(TagManager.Tag.Thief);
                 type1 = go.AddComponent<ObstacleType>();
                 type1.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
@@ -100,7 +100,7 @@ namespace Talmeria.Pizza
                 lookWayBgHomeless.targetObj = Singleton<GameMain>.Instance.CurrentCharacter.transform;
 				break;
 			case ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_3:
-                go = (GameObject)UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_3]);
+                go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_3]);
                 go.tag = TagManager.GetTagStr(TagManager.Tag.Thief);
                 type1 = go.AddComponent<ObstacleType>();
                 type1.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
@@ -109,7 +109,7 @@ namespace Talmeria.Pizza
                 lookWayBgHomeless.targetObj = Singleton<GameMain>.Instance.CurrentCharacter.transform;
 				break;
 			case ObstacleType.OBSTACLE_TYPE.GANG:
-                go = (GameObject)UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.GANG]);
+                go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.GANG]);
                 // GANG is also stamped HOMELESS, so ObstacleInfo neither moves it on rewind nor
                 // destroys it on release.
                 go.tag = TagManager.GetTagStr(TagManager.Tag.Homeless);
@@ -120,19 +120,19 @@ namespace Talmeria.Pizza
 				lookWayGang.targetObj = Singleton<GameMain>.Instance.CurrentCharacter.transform;
 				break;
 			case ObstacleType.OBSTACLE_TYPE.POSTBOX:
-                go = (GameObject)UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.POSTBOX]);
+                go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.POSTBOX]);
 				go.tag = TagManager.GetTagStr(TagManager.Tag.Obstacle);
 				ObstacleType otype_postbox = go.AddComponent<ObstacleType>();
 				otype_postbox.myType = ObstacleType.OBSTACLE_TYPE.POSTBOX;
 				break;
 			case ObstacleType.OBSTACLE_TYPE.TREE_1:
-				go = (GameObject)UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.TREE_1]);
+				go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.TREE_1]);
 				go.tag = TagManager.GetTagStr(TagManager.Tag.Obstacle);
 				ObstacleType otype_tree_1 = go.AddComponent<ObstacleType>();
 				otype_tree_1.myType = ObstacleType.OBSTACLE_TYPE.TREE_1;
 				break;
 			case ObstacleType.OBSTACLE_TYPE.JUWEL:
-				go = (GameObject)UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.JUWEL]);
+				go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.JUWEL]);
 				go.tag = TagManager.GetTagStr(TagManager.Tag.Juwel);
 				ObstacleType otype_juwel = go.AddComponent<ObstacleType>();
 				otype_juwel.myType = ObstacleType.OBSTACLE_TYPE.JUWEL;

@@ -46,7 +46,7 @@ namespace Talmeria.Pizza
 			GameObject raftMesh = null;	
 
 			if(randomSeed <= 100) {
-                raftMesh = (GameObject)UnityEngine.Object.Instantiate(raftPrefabs[0]);
+                raftMesh = UnityEngine.Object.Instantiate(raftPrefabs[0]);
 				raftMesh.AddComponent<ObjectScale>().Size = scale;
 				// Only x is stretched, so the log grows along its travel axis by the block count.
 				raftMesh.transform.localScale = new Vector3(raftMesh.transform.localScale.x * scale, raftMesh.transform.localScale.y, raftMesh.transform.localScale.z);
@@ -70,15 +70,15 @@ namespace Talmeria.Pizza
 			}
             else {
                 if (randomSeed < 87) {
-                    raftMesh = (GameObject)UnityEngine.Object.Instantiate(raftPrefabs[3]);
+                    raftMesh = UnityEngine.Object.Instantiate(raftPrefabs[3]);
                     raftMesh.AddComponent<ObjectScale>().Size = 4;
                 }
                 else if (randomSeed < 94) {
-                    raftMesh = (GameObject)UnityEngine.Object.Instantiate(raftPrefabs[2]);
+                    raftMesh = UnityEngine.Object.Instantiate(raftPrefabs[2]);
                     raftMesh.AddComponent<ObjectScale>().Size = 3;
                 }
                 else {
-                    raftMesh = (GameObject)UnityEngine.Object.Instantiate(raftPrefabs[1]);
+                    raftMesh = UnityEngine.Object.Instantiate(raftPrefabs[1]);
                     raftMesh.AddComponent<ObjectScale>().Size = 2;
                 }
                 // Ships reset to a fixed height of 0.12; AddNewRaft then keeps this y.

@@ -30,8 +30,8 @@ namespace Talmeria.Pizza
 			GameObject go = null;
 			// Int range yields 0 or 1, one for each loaded rubble prefab.
 			switch(UnityEngine.Random.Range(0, 2)) {
-			case 0:	go = (GameObject)UnityEngine.Object.Instantiate(prefabRubble02);	break;
-			case 1:	go = (GameObject)UnityEngine.Object.Instantiate(prefabRubble03);	break;
+			case 0:	go = UnityEngine.Object.Instantiate(prefabRubble02);	break;
+			case 1:	go = UnityEngine.Object.Instantiate(prefabRubble03);	break;
 			}
 			return go;
 		}
