@@ -150,8 +150,8 @@ namespace Talmeria.Pizza
         {
             // The car variant comes from the block position, so the same block yields the same
             // model.
-            int rand = ((int)curBlockPos.z * 13) + 8;
-            GameObject go = CarFactory.CreateCar( dir, rand);
+            int carType = ((int)curBlockPos.z * 13) + 8;
+            GameObject go = CarFactory.CreateCar( dir, carType);
                         
             instances.Add(go);
 

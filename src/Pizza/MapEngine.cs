@@ -530,8 +530,8 @@ namespace Talmeria.Pizza {
 						}
 						BlockInfo newBlockInfo = blockPreset[newBlockElement.prefabID].GetComponent<BlockInfo>();
 						if( newBlockInfo != null ) {
-							BlockInfo nextBlockInfo = blockList[blockList.Count-1].blockInfo;
-							if( BlockGeneratePolicy.CheckBlockElementName(nextBlockInfo.GetLastBlockType, newBlockInfo.GetFirstBlockType) == false ) {
+							BlockInfo lastBlockInfo = blockList[blockList.Count-1].blockInfo;
+							if( BlockGeneratePolicy.CheckBlockElementName(lastBlockInfo.GetLastBlockType, newBlockInfo.GetFirstBlockType) == false ) {
 								continue;
 							}
 						}

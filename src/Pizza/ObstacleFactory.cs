@@ -80,10 +80,10 @@ namespace Talmeria.Pizza
             case ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_1:                
                 go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_1]);
                 go.tag = TagManager.GetTagStr(TagManager.Tag.Thief);
-                ObstacleType type1 = go.AddComponent<ObstacleType>();
+                ObstacleType otype_homeless = go.AddComponent<ObstacleType>();
                 // The walking variants are all stamped as HOMELESS, so ObstacleInfo.CheckHomeless
                 // sees them through that value.
-                type1.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
+                otype_homeless.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
 
                 // Assumes the prefab carries a HeadLook component and that a current character
                 // exists; either being absent throws here.
@@ -93,8 +93,8 @@ namespace Talmeria.Pizza
 			case ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_2:
                 go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_2]);
                 go.tag = TagManager.GetTagStr(TagManager.Tag.Thief);
-                type1 = go.AddComponent<ObstacleType>();
-                type1.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
+                otype_homeless = go.AddComponent<ObstacleType>();
+                otype_homeless.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
 
                 lookWayBgHomeless = go.GetComponent<HeadLook>();
                 lookWayBgHomeless.targetObj = Singleton<GameMain>.Instance.CurrentCharacter.transform;
@@ -102,8 +102,8 @@ namespace Talmeria.Pizza
 			case ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_3:
                 go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.HOMELESS_WALK_3]);
                 go.tag = TagManager.GetTagStr(TagManager.Tag.Thief);
-                type1 = go.AddComponent<ObstacleType>();
-                type1.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
+                otype_homeless = go.AddComponent<ObstacleType>();
+                otype_homeless.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
 
                 lookWayBgHomeless = go.GetComponent<HeadLook>();
                 lookWayBgHomeless.targetObj = Singleton<GameMain>.Instance.CurrentCharacter.transform;
@@ -113,8 +113,8 @@ namespace Talmeria.Pizza
                 // GANG is also stamped HOMELESS, so ObstacleInfo neither moves it on rewind nor
                 // destroys it on release.
                 go.tag = TagManager.GetTagStr(TagManager.Tag.Homeless);
-				ObstacleType type2 = go.AddComponent<ObstacleType>();
-				type2.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
+				ObstacleType otype_gang = go.AddComponent<ObstacleType>();
+				otype_gang.myType = ObstacleType.OBSTACLE_TYPE.HOMELESS;
 				
 				HeadLook lookWayGang = go.GetComponent<HeadLook>();
 				lookWayGang.targetObj = Singleton<GameMain>.Instance.CurrentCharacter.transform;
@@ -148,8 +148,8 @@ namespace Talmeria.Pizza
 				// table; selectedChar is not applied to it.
 				go = Singleton<Resource>.Instance.LoadInstance<GameObject>("Map/Prefabs/Object/giftbox");
 
-				ObstacleType otype2_2 = go.AddComponent<ObstacleType>();
-				otype2_2.myType = ObstacleType.OBSTACLE_TYPE.IN_GAME_CHARACTER;
+				ObstacleType otype_character = go.AddComponent<ObstacleType>();
+				otype_character.myType = ObstacleType.OBSTACLE_TYPE.IN_GAME_CHARACTER;
 				break;
 			}
 			return go;

@@ -73,13 +73,13 @@ namespace Talmeria.Pizza
 		
 		protected float GetConsecutiveRaftSpeed(float beforeSpeed, bool sameDir)
 		{
-			float max = 0.0f;
+			float speed = 0.0f;
 			// Lanes running in opposite directions take any speed in the range.
 			if(sameDir == false) return UnityEngine.Random.Range(MinSpeed(), MaxSpeed());
 				
 			for(int i = 0; i < 20; i++) {
-				max = UnityEngine.Random.Range(MinSpeed(), MaxSpeed());
-				if(Mathf.Abs(max - beforeSpeed) >= 27.3f) return max;
+				speed = UnityEngine.Random.Range(MinSpeed(), MaxSpeed());
+				if(Mathf.Abs(speed - beforeSpeed) >= 27.3f) return speed;
 			}
 			// After 20 failed tries the speed is forced 27.3 above the previous one, which can
 			// exceed MaxSpeed.
