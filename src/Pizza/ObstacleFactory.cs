@@ -66,7 +66,7 @@ namespace Talmeria.Pizza
             case ObstacleType.OBSTACLE_TYPE.FIRE_HYDRANT:
 				// Uses slot 0, which is the FIRE_HYDRANT index, but the loader never fills that
 				// slot.
-				go = UnityEngine.Object.Instantiate(prefabs[0]);
+				go = UnityEngine.Object.Instantiate(prefabs[(int)ObstacleType.OBSTACLE_TYPE.FIRE_HYDRANT]);
 				go.tag = TagManager.GetTagStr(TagManager.Tag.Obstacle);
 				ObstacleType otype_fire = go.AddComponent<ObstacleType>();
 				otype_fire.myType = ObstacleType.OBSTACLE_TYPE.FIRE_HYDRANT;

@@ -23,10 +23,10 @@ namespace Talmeria.Pizza
 			CharManager.ConceptType charConcept = Singleton<CharManager>.Instance.CurConcept;
 			// The order is significant. Index 0 is the log and indices 1-3 are the ships that
 			// CreateRaftRandom selects by index.
-			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>($"Map/Prefabs/Object/river_wood"));
-			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>($"Map/Prefabs/Object/ship_1"));
-			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>($"Map/Prefabs/Object/ship_2"));
-			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>($"Map/Prefabs/Object/ship_3"));
+			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>("Map/Prefabs/Object/river_wood"));
+			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>("Map/Prefabs/Object/ship_1"));
+			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>("Map/Prefabs/Object/ship_2"));
+			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>("Map/Prefabs/Object/ship_3"));
 		}
 		
 		/// release raft prefabs
