@@ -23,10 +23,10 @@ namespace Talmeria.Pizza
 			CharManager.ConceptType charConcept = Singleton<CharManager>.Instance.CurConcept;
 			// The order is significant. Index 0 is the log and indices 1-3 are the ships that
 			// CreateRaftRandom selects by index.
-			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>($"Map/Prefabs/Object/river_wood"));
-			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>($"Map/Prefabs/Object/ship_1"));
-			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>($"Map/Prefabs/Object/ship_2"));
-			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>($"Map/Prefabs/Object/ship_3"));
+			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>("Map/Prefabs/Object/river_wood"));
+			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>("Map/Prefabs/Object/ship_1"));
+			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>("Map/Prefabs/Object/ship_2"));
+			raftPrefabs.Add(Singleton<Resource>.Instance.Load<GameObject>("Map/Prefabs/Object/ship_3"));
 		}
 		
 		/// release raft prefabs
@@ -46,7 +46,7 @@ namespace Talmeria.Pizza
 			GameObject raftMesh = null;	
 
 			if(randomSeed <= 100) {
-                raftMesh = (GameObject)UnityEngine.Object.Instantiate(raftPrefabs[0]);
+                raftMesh = UnityEngine.Object.Instantiate(raftPrefabs[0]);
 				raftMesh.AddComponent<ObjectScale>().Size = scale;
 				// Only x is stretched, so the log grows along its travel axis by the block count.
 				raftMesh.transform.localScale = new Vector3(raftMesh.transform.localScale.x * scale, raftMesh.transform.localScale.y, raftMesh.transform.localScale.z);
@@ -70,15 +70,15 @@ namespace Talmeria.Pizza
 			}
             else {
                 if (randomSeed < 87) {
-                    raftMesh = (GameObject)UnityEngine.Object.Instantiate(raftPrefabs[3]);
+                    raftMesh = UnityEngine.Object.Instantiate(raftPrefabs[3]);
                     raftMesh.AddComponent<ObjectScale>().Size = 4;
                 }
                 else if (randomSeed < 94) {
-                    raftMesh = (GameObject)UnityEngine.Object.Instantiate(raftPrefabs[2]);
+                    raftMesh = UnityEngine.Object.Instantiate(raftPrefabs[2]);
                     raftMesh.AddComponent<ObjectScale>().Size = 3;
                 }
                 else {
-                    raftMesh = (GameObject)UnityEngine.Object.Instantiate(raftPrefabs[1]);
+                    raftMesh = UnityEngine.Object.Instantiate(raftPrefabs[1]);
                     raftMesh.AddComponent<ObjectScale>().Size = 2;
                 }
                 // Ships reset to a fixed height of 0.12; AddNewRaft then keeps this y.
